@@ -11,7 +11,6 @@ using VALLALIN.Core.UI2;
 
 using VALLALIN.Reels;
 using VALLALIN.Logic;
-using VALLALIN.Resources;
 
 namespace VALLALIN.GameScreens
 {

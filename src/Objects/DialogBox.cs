@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VALLALIN.Core.Audio;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Localization;
 using VALLALIN.Core.SpriteBatchExt;

@@ -3,7 +3,6 @@
 using System;
 
 using VALLALIN.Core.Animation;
-using VALLALIN.Core.Settings;
 using VALLALIN.Core.SpriteBatchExt;
 using VALLALIN.Core.Timer;
 using VALLALIN.Logic;

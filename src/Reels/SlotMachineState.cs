@@ -15,7 +15,6 @@ using VALLALIN.Reels;
 using VALLALIN.Core.UI2;
 using VALLALIN.Core.Logic;
 using VALLALIN.GameScreens;
-using VALLALIN.Effects;
 
 namespace VALLALIN.Reels
 {

@@ -14,7 +14,6 @@ using VALLALIN.GameScreens;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Widgets;
 using VALLALIN.Core.SpriteBatchExt;
-using VALLALIN.Core.Volatile;
 using VALLALIN.Core.Localization;
 using VALLALIN.Core.Logic;
 

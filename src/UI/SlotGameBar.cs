@@ -11,7 +11,6 @@ using VALLALIN.Core.Widgets;
 using VALLALIN.Core.UI;
 using VALLALIN.Core.UI2;
 using VALLALIN.Core.SpriteBatchExt;
-using VALLALIN.Core.Graphics;
 using VALLALIN.Core.Localization;
 
 namespace VALLALIN.UI {

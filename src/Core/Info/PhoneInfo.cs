@@ -3,8 +3,6 @@ using System.Security.Cryptography;
 
 using Android.App;
 using Android.Content;
-using Android.Widget;
-using Android.OS;
 
 namespace VALLALIN.Core.Info
 {

@@ -1,5 +1,4 @@
 using VALLALIN.Core.Animation;
-using VALLALIN.Core.Extensions;
 using VALLALIN.Objects;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

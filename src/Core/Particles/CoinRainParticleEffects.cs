@@ -11,12 +11,9 @@ using Microsoft.Xna.Framework.Media;
 
 using VALLALIN.Core.Widgets;
 using VALLALIN.Core.Interfaces;
-using VALLALIN.Core.Extensions;
-using VALLALIN.Core.Configs;
 using VALLALIN.Core.Animation;
 using SpriteSheetRuntime;
 using VALLALIN.Core.SpriteBatchExt;
-using VALLALIN.Core.Bases;
 using VALLALIN.Objects;
 
 namespace VALLALIN.Core.Particles

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Content;
 using VALLALIN.Core.Widgets;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Timer;
-using VALLALIN.Core.Configs;
 using VALLALIN.Core.RNG;
 
 namespace VALLALIN.Core.Particles

@@ -1,5 +1,4 @@
 using VALLALIN.Core.Animation;
-using VALLALIN.Core.Extensions;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.RNG;
 using VALLALIN.Core.SpriteBatchExt;

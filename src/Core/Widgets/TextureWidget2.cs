@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 using SpriteSheetRuntime;
 using VALLALIN.Core.SpriteBatchExt;
-using VALLALIN.Core.Entity;
-using VALLALIN.Core.EntityComponents;
 using VALLALIN.Core.Widgets;
 using VALLALIN.Core.Interfaces;
 

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using VALLALIN.Core.Interfaces;
-using VALLALIN.Core.Globals;
 using VALLALIN.Core.Widgets;
 using VALLALIN.Core.SpriteBatchExt;
 using VALLALIN.Core.UI;

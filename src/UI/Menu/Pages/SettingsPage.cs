@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Logic;
 using VALLALIN.Core.Widgets;
-using VALLALIN.Core.Sounds;
 using Microsoft.Xna.Framework.Content;
 using VALLALIN.Core.Localization;
 using VALLALIN.Core.SpriteBatchExt;
