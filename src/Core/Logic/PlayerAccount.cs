@@ -210,7 +210,7 @@ namespace VALLALIN.Core.Logic
                 Punktekonto = data.AsIntegerDef("punkte", 1000);
                 Einsatz = data.AsIntegerDef("einsatz", 10);
                 SendData = data.AsBooleanDef("senddata", true);
-                highscoreDate = data.AsDateTimeDef("highscoreDate", DateTime.Now);
+                highscoreDate = data.AsDateTimeDef("highscoredate", DateTime.Now);
                 Highscore = data.AsIntegerDef("highscore", 0);
                 waittime = data.AsTimeSpanDef("waittime", TimeSpan.Zero);
                 loginFailed = data.AsBooleanDef("loginfailed", false);
