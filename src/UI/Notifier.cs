@@ -46,8 +46,8 @@ namespace VALLALIN.UI {
 		}
 
 		public override void LoadContent(ContentManager content) {
-			font = content.Load<SpriteFont>("Textures/GameBar/FontScoreSmall");
-			texture = content.Load<Texture2D>("Textures/Blank");
+			font = content.Load<SpriteFont>("Textures/Gamebar/FontScoreSmall");
+			texture = content.Load<Texture2D>("Textures/blank");
 		}
 
 		public override void Draw(SpriteBatch spriteBatch) {
