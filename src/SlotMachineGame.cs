@@ -227,7 +227,7 @@ namespace VALLALIN
             base.Update(gameTime);
         }
 
-        protected override void OnExiting(Object sender, EventArgs args)
+        protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             base.OnExiting(sender, args);            
         }

@@ -21,6 +21,8 @@ namespace VALLALIN.Tests
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            // The game's server calls go to a closed local port: the runs are offline.
+            Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:1");
         }
     }
 }

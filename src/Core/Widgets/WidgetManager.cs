@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Input.Touch;
 
 using VALLALIN.Core.Info;
 using VALLALIN.Core.Interfaces;
+using VALLALIN.Core.Logic;
 using VALLALIN.Core.SpriteBatchExt;
 using VALLALIN.Core.Timer;
 
@@ -169,8 +170,14 @@ namespace VALLALIN.Core.Widgets
         #endregion
 
         #region Game component
+        /// <summary>
+        /// The sound and music settings saved with the account reach the sound manager here.
+        /// </summary>
         public override void Initialize()
         {
+            soundManager.SoundOn = GameSettings.SoundOn;
+            soundManager.MusicOn = GameSettings.MusicOn;
+
             foreach (IWidget widget in Snapshot())
                 widget.Initialize();
             initialized = true;
@@ -278,11 +285,11 @@ namespace VALLALIN.Core.Widgets
             while (TouchPanel.IsGestureAvailable)
                 gestures.Add(TouchPanel.ReadGesture());
 
-            foreach (IWidget widget in Snapshot())
-            {
-                if (widget.Visible && widget.HasFocus && IsReady(widget))
-                    widget.HandleInput(touchState, gestures);
-            }
+            // The widgets that have the focus when the input is read get it, even if one of them
+            // moves the focus meanwhile.
+            List<IWidget> focused = Snapshot().FindAll(w => w.Visible && w.HasFocus && IsReady(w));
+            foreach (IWidget widget in focused)
+                widget.HandleInput(touchState, gestures);
         }
 
         private bool IsReady(IWidget widget)

@@ -1,0 +1,109 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
+
+namespace VALLALIN
+{
+    /// <summary>
+    /// Desktop entry point: runs the game with the part the Android host activity played.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        static void Main()
+        {
+            using (SlotMachineGame game = new SlotMachineGame())
+            {
+                game.Components.Add(new Host(game));
+                game.Run();
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the Android device gave the game: the mouse is the touch screen (a press, its moves
+    /// and its release become one touch on the TouchPanel), and Escape is the device's Back key,
+    /// reported as GamePad Back for one frame per press through a virtual SDL game controller.
+    /// </summary>
+    public class Host : GameComponent
+    {
+        private const string Sdl = "libSDL2-2.0.so.0";
+        private const int ControllerType = 1;
+        private const int BackButton = 4;
+
+        [DllImport(Sdl)]
+        private static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
+        [DllImport(Sdl)]
+        private static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+        [DllImport(Sdl)]
+        private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+
+        private static readonly MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent",
+            BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
+
+        private IntPtr controller;
+        private bool backDown;
+        private bool escapeDown;
+        private bool mouseDown;
+        private Vector2 mousePosition;
+        private int touchId;
+
+        public Host(Game game) : base(game)
+        {
+        }
+
+        public override void Initialize()
+        {
+            controller = SDL_JoystickOpen(SDL_JoystickAttachVirtual(ControllerType, 6, 15, 0));
+            base.Initialize();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (backDown)
+                Back(false);
+
+            KeyboardState keyboard = Keyboard.GetState();
+            if (keyboard.IsKeyDown(Keys.Escape) && !escapeDown)
+                Back(true);
+            escapeDown = keyboard.IsKeyDown(Keys.Escape);
+
+            MouseState mouse = Mouse.GetState();
+            Vector2 position = new Vector2(mouse.X, mouse.Y);
+            if (mouse.LeftButton == ButtonState.Pressed && !mouseDown)
+            {
+                touchId++;
+                Touch(TouchLocationState.Pressed, position);
+            }
+            else if (mouse.LeftButton == ButtonState.Pressed && position != mousePosition)
+                Touch(TouchLocationState.Moved, position);
+            else if (mouse.LeftButton == ButtonState.Released && mouseDown)
+                Touch(TouchLocationState.Released, position);
+            mouseDown = mouse.LeftButton == ButtonState.Pressed;
+            mousePosition = position;
+
+            base.Update(gameTime);
+        }
+
+        /// <summary>
+        /// Presses or releases the device's Back key.
+        /// </summary>
+        public void Back(bool pressed)
+        {
+            backDown = pressed;
+            SDL_JoystickSetVirtualButton(controller, BackButton, (byte)(pressed ? 1 : 0));
+        }
+
+        /// <summary>
+        /// Reports the current finger to the touch screen at a window position.
+        /// </summary>
+        public void Touch(TouchLocationState state, Vector2 position)
+        {
+            addTouchEvent.Invoke(null, new object[] { touchId, state, position });
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using VALLALIN.Core.Logic;
+using VALLALIN.Core.Widgets;
+using VALLALIN.GameScreens;
+using VALLALIN.UI.Menu;
+using Xunit;
+
+namespace VALLALIN.Tests
+{
+    /// <summary>
+    /// The game as Program starts it, in a window under Xvfb, run frame by frame from a fresh
+    /// account, and brought to the point where the menu is open over the game.
+    /// </summary>
+    public class GameRun : IDisposable
+    {
+        public readonly SlotMachineGame Game;
+        public readonly Host Host;
+        public readonly WidgetManager Manager;
+
+        public GameRun(Action<PlayerAccount> account = null)
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string file in store.GetFileNames())
+                    store.DeleteFile(file);
+            }
+            PlayerAccount.ReleaseInstance();
+            if (account != null)
+            {
+                account(PlayerAccount.Instance);
+                PlayerAccount.Instance.SaveToIsolatedStorage();
+                PlayerAccount.ReleaseInstance();
+            }
+
+            Game = new SlotMachineGame();
+            Host = new Host(Game);
+            Game.Components.Add(Host);
+            Frames(1);
+            Manager = (WidgetManager)Game.Components.First(c => c is WidgetManager);
+
+            Assert.True(Until(() => Menu.IsActive && Screen.Visible && !Screen.InTransition), "the menu opens over the game");
+        }
+
+        internal MainMenu Menu { get { return Field<MainMenu>(Game, "menuScreen"); } }
+
+        internal GameScreen Screen { get { return Field<GameScreen>(Game, "gameScreen"); } }
+
+        public static T Field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
+            throw new ArgumentException(name);
+        }
+
+        static readonly FieldInfo platform = typeof(Game).GetField("Platform", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static readonly MethodInfo pumpEvents = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.SdlGamePlatform")
+            .GetMethod("SdlRunLoop", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static readonly MethodInfo runQueuedActions = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+            .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
+        /// <summary>
+        /// One turn of the game's run loop: the window's events, a frame, then the work other
+        /// threads (the content loading) handed to the game thread.
+        /// </summary>
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                pumpEvents.Invoke(platform.GetValue(Game), null);
+                Game.RunOneFrame();
+                runQueuedActions.Invoke(null, null);
+            }
+        }
+
+        public bool Until(Func<bool> condition, int maxFrames = 300)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition())
+                    return true;
+                Frames(1);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// A finger down and up on the screen, then a few frames for the effect.
+        /// </summary>
+        public void Tap(float x, float y)
+        {
+            Host.Touch(TouchLocationState.Pressed, new Vector2(x, y));
+            Frames(1);
+            Host.Touch(TouchLocationState.Released, new Vector2(x, y));
+            Frames(3);
+        }
+
+        public void Back()
+        {
+            Host.Back(true);
+            Frames(3);
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}
