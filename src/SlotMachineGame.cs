@@ -112,7 +112,7 @@ namespace VALLALIN
             // Must run before LoadContent, which reads VirtualWidth and VirtualHeight to size the
             // render target.
             SpriteBatchExtension.Init(GraphicsDevice, 800, 480);
-            TouchPanel.EnabledGestures = GestureType.Tap | GestureType.Hold | GestureType.PinchComplete;
+            TouchPanel.EnabledGestures = GestureType.Tap | GestureType.Hold | GestureType.PinchComplete | GestureType.Flick | GestureType.VerticalDrag;
             // Strings are registered before any screen is created, so screens can look them up
             // from the start.
             InitMultiLanguageSupport();

@@ -147,8 +147,12 @@ namespace VALLALIN.GameScreens
             gameBar.UpdateFreeGames(player.Logic.FreispieleTotal - player.Logic.Freispiele, player.Logic.FreispieleTotal);
         }
 
+        /// <summary>
+        /// Back from the menu: what was changed there (settings, name) is saved.
+        /// </summary>
         private void menu_OnClose(object sender, EventArgs e)
         {
+            PlayerAccount.Instance.SaveToIsolatedStorage();
             manager.SoundManager.ResumeMusicLoop();
         }
     }

@@ -105,6 +105,22 @@ namespace VALLALIN.Tests
             Frames(3);
         }
 
+        /// <summary>
+        /// A finger drawn over the screen in a few steps.
+        /// </summary>
+        public void Drag(Vector2 from, Vector2 to, int steps)
+        {
+            Host.Touch(TouchLocationState.Pressed, from);
+            Frames(1);
+            for (int i = 1; i <= steps; i++)
+            {
+                Host.Touch(TouchLocationState.Moved, Vector2.Lerp(from, to, i / (float)steps));
+                Frames(1);
+            }
+            Host.Touch(TouchLocationState.Released, to);
+            Frames(3);
+        }
+
         public void Back()
         {
             Host.Back(true);

@@ -318,7 +318,8 @@ namespace VALLALIN.UI.Menu.Pages
             minScroll = (32 * (items.Count - 12)) * -1;
             maxScroll = 50;
 
-            if (items.Count > 10)
+            // The scrollbar shows only where scrolling starts, so minScroll is below 0 for it.
+            if (items.Count > 12)
             {
                 // Track length for the scrollbar thumb: 343 - 2*42 - 30 = 229 pixels.
                 pageLength = (int)Math.Round(343f - (pageCount * 42) - (15f * 2f));
@@ -582,8 +583,8 @@ namespace VALLALIN.UI.Menu.Pages
 
         protected void CalculateScrollbarRect()
         {
-            // Fraction scrolled from 0 to about 1, clamped to 1.05; with 12 items minScroll is 0
-            // and this divides by zero, but only runs when there are more than 10 items.
+            // Fraction scrolled from 0 to about 1, clamped to 1.05; it only runs with more than 12
+            // items, so minScroll is below 0.
             float y =  Math.Abs(scrollPosition - 50) / Math.Abs(minScroll);
             if (y > 1.05f)
             {
