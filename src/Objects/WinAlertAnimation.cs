@@ -33,7 +33,7 @@ namespace VALLALIN.Objects
         public WinAlertAnimation(IWidgetManager manager, IWidget parent) : base(manager, parent)
         {
             ManualLoading = true;
-            manager.CreateContent("winalert", "LaredoContent");
+            manager.CreateContent("winalert", "Content");
         }
 
         /// <summary>

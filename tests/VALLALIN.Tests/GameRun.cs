@@ -5,6 +5,8 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using VALLALIN.Core.Logic;
+using VALLALIN.Core.RNG;
+using VALLALIN.Logic;
 using VALLALIN.Core.Widgets;
 using VALLALIN.GameScreens;
 using VALLALIN.UI.Menu;
@@ -119,6 +121,40 @@ namespace VALLALIN.Tests
             }
             Host.Touch(TouchLocationState.Released, to);
             Frames(3);
+        }
+
+        /// <summary>
+        /// Seeds the game's random generator so that the next spin shows a result the condition
+        /// accepts, found with the game's own reel strips and pay lines.
+        /// </summary>
+        public static void NextSpin(Func<SlotMatrix, PayLines, bool> wanted, int bet, bool feature = false)
+        {
+            object generator = typeof(CasinoRNG).GetField("rand", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            MethodInfo seed = typeof(MersenneTwister).GetMethod("Seed", BindingFlags.Instance | BindingFlags.NonPublic);
+            var strips = new PARS();
+            strips.Initialize(5, 3);
+            for (uint value = 1; value < 200000; value++)
+            {
+                seed.Invoke(generator, new object[] { value });
+                var matrix = new SlotMatrix();
+                matrix.Generate(strips, feature);
+                var lines = new PayLines() { Einsatz = bet, Feature = feature };
+                lines.CalculateWinning(matrix, false);
+                if (wanted(matrix, lines))
+                {
+                    seed.Invoke(generator, new object[] { value });
+                    return;
+                }
+            }
+            throw new InvalidOperationException("no such spin");
+        }
+
+        /// <summary>
+        /// A spin with no mystery, no tower and fewer than two scatters.
+        /// </summary>
+        public static bool Plain(SlotMatrix matrix)
+        {
+            return !matrix.HasMystery(false) && !matrix.WildFeature && matrix.ScatterCount < 2;
         }
 
         public void Back()
