@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
+using VALLALIN.Core.GameObjects;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Localization;
 using VALLALIN.Core.Logic;
@@ -33,6 +34,7 @@ namespace VALLALIN.GameScreens
         private Spotlights spotlights;
         private WinAlertAnimation winAlert;
         private Notifier notifier;
+        private CardGame cardGame;
 
         private GameState state = GameState.Normal;
         private bool backDown;
@@ -58,6 +60,16 @@ namespace VALLALIN.GameScreens
 
             notifier = new Notifier(manager, this);
             notifier.Visible = false;
+
+            cardGame = new CardGame(manager, this);
+            cardGame.Visible = false;
+            cardGame.OnWinRound += cardGame_OnPunkte;
+            cardGame.OnLoose += cardGame_OnPunkte;
+            cardGame.OnWonGame += cardGame_OnPunkte;
+            cardGame.OnCollectHalf += cardGame_OnCollectHalf;
+            cardGame.AfterLoose += cardGame_AfterGame;
+            cardGame.AfterWonGame += cardGame_AfterGame;
+            cardGame.OnExitGame += cardGame_OnExitGame;
 
             player = new Player(manager, this);
             player.PlayerUI = gameBar;
@@ -87,6 +99,7 @@ namespace VALLALIN.GameScreens
             e.SoundManager.LoadSound(content, "click");
             e.SoundManager.LoadSound(content, "overlayopen");
             e.SoundManager.LoadSound(content, "overlayclose");
+            e.SoundManager.LoadSound(content, "CardGame/CardCollectHalf");
         }
 
         /// <summary>
@@ -103,12 +116,14 @@ namespace VALLALIN.GameScreens
             manager.AddWidget(spotlights);
             manager.AddWidget(winAlert);
             manager.AddWidget(gameBar);
+            manager.AddWidget(cardGame);
             manager.AddWidget(notifier);
         }
 
         public override void RemovedFromManager()
         {
             manager.RemoveWidget(notifier);
+            manager.RemoveWidget(cardGame);
             manager.RemoveWidget(gameBar);
             manager.RemoveWidget(winAlert);
             manager.RemoveWidget(spotlights);
@@ -150,6 +165,19 @@ namespace VALLALIN.GameScreens
                 case GameState.Collect:
                     if (player.CollectingDone)
                         EndRound();
+                    break;
+                case GameState.GambleCardsLoading:
+                    if (!CardGame.IsLoading)
+                    {
+                        state = GameState.GambleCards;
+                        cardGame.StartGame(player.Logic.PunkteGewinn);
+                        manager.FocusWidget(cardGame);
+                    }
+                    break;
+                case GameState.GambleCards:
+                    // Collect on the card game's buttons ends it with the stake kept.
+                    if (cardGame.GameOver && !cardGame.GameWon && cardGame.Punkte > 0)
+                        EndGamble();
                     break;
             }
 
@@ -288,6 +316,31 @@ namespace VALLALIN.GameScreens
             EnterNormal();
         }
 
+        /// <summary>
+        /// The card game loads on a thread; Update starts it with the win once it is loaded.
+        /// </summary>
+        private void StartGamble()
+        {
+            state = GameState.GambleCardsLoading;
+            gameBar.BlinkButton(SlotGameBarButton.Gamble, false);
+            slotmachine.StopWinAnimation();
+            cardGame.StartLoading();
+        }
+
+        /// <summary>
+        /// Leaves the card game with what it holds: a lost gamble ends the round, anything else
+        /// is booked.
+        /// </summary>
+        private void EndGamble()
+        {
+            cardGame.StopGame();
+            player.ActionPunkteGewinn(cardGame.Punkte);
+            if (cardGame.Punkte > 0)
+                Collect();
+            else
+                EndRound();
+        }
+
         private void SetAutoStart(bool value)
         {
             if (slotmachine.AutoStart == value)
@@ -332,6 +385,11 @@ namespace VALLALIN.GameScreens
                         Collect();
                     break;
 
+                case SlotGameBarButton.Gamble:
+                    if (state == GameState.Choose && player.CanGamble)
+                        StartGamble();
+                    break;
+
                 case SlotGameBarButton.BetInc:
                 case SlotGameBarButton.BetDec:
                     if (state == GameState.Normal)
@@ -347,6 +405,44 @@ namespace VALLALIN.GameScreens
                         Collect();
                     break;
             }
+        }
+        #endregion
+
+        #region Card game events
+        private void cardGame_OnPunkte(object sender, EventArgs e)
+        {
+            player.ActionPunkteGewinn(cardGame.Punkte);
+        }
+
+        private void cardGame_OnCollectHalf(object sender, EventArgs e)
+        {
+            int collect = 0;
+            cardGame.CollectHalf(ref collect);
+            if (collect > 0)
+                player.ActionCollectHalf(cardGame.Punkte, collect);
+        }
+
+        /// <summary>
+        /// Raised every frame once the game is over and its wait has run out; it ends once.
+        /// </summary>
+        private void cardGame_AfterGame(object sender, EventArgs e)
+        {
+            if (state == GameState.GambleCards)
+                EndGamble();
+        }
+
+        /// <summary>
+        /// Back in the card game collects, or ends a game that is over at once.
+        /// </summary>
+        private void cardGame_OnExitGame(object sender, EventArgs e)
+        {
+            if (state != GameState.GambleCards)
+                return;
+
+            if (!cardGame.GameOver)
+                cardGame.Collect();
+            else
+                EndGamble();
         }
         #endregion
 

@@ -156,6 +156,7 @@ namespace VALLALIN.Core.GameObjects
             colorState.Y = 328;
             colorState.Visible = false;
             colorState.ManualLoading = true;
+            colorState.OnCollectHalf += buttonCollectHalf_OnClick;
 
             fireWorks = new FireWorksAnimationList(manager, this);
             fireWorks.LoadOnDemand = true;
@@ -498,7 +499,7 @@ namespace VALLALIN.Core.GameObjects
              this.fireWorks.StopAnimation();
 
              manager.SoundManager.StopMusic("cardmusic");
-             manager.SoundManager.StopMusic("cardwinmusic");
+             manager.SoundManager.StopMusic("CardWinMusic");
 
              manager.FocusWidget(Parent);
          }
@@ -651,7 +652,7 @@ namespace VALLALIN.Core.GameObjects
                     LoadWinContent();
                     winAnimation = true;
                     manager.SoundManager.StopMusic("cardmusic");
-                    manager.SoundManager.PlayMusic("cardwinmusic", false);
+                    manager.SoundManager.PlayMusic("CardWinMusic", false);
 
                     UpdateStatusText();
                 }
