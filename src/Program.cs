@@ -27,7 +27,8 @@ namespace VALLALIN
     /// <summary>
     /// What the Android device gave the game: the mouse is the touch screen (a press, its moves
     /// and its release become one touch on the TouchPanel), and Escape is the device's Back key,
-    /// reported as GamePad Back for one frame per press through a virtual SDL game controller.
+    /// reported as GamePad Back through a virtual SDL game controller during one update per
+    /// press. This component is the first one updated, so it sets Back before the game reads it.
     /// </summary>
     public class Host : GameComponent
     {
@@ -41,12 +42,15 @@ namespace VALLALIN
         private static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(Sdl)]
         private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
+        [DllImport(Sdl)]
+        private static extern void SDL_JoystickUpdate();
 
         private static readonly MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent",
             BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
 
         private IntPtr controller;
         private bool backDown;
+        private bool backRequested;
         private bool escapeDown;
         private bool mouseDown;
         private Vector2 mousePosition;
@@ -64,13 +68,18 @@ namespace VALLALIN
 
         public override void Update(GameTime gameTime)
         {
-            if (backDown)
-                Back(false);
-
             KeyboardState keyboard = Keyboard.GetState();
             if (keyboard.IsKeyDown(Keys.Escape) && !escapeDown)
-                Back(true);
+                backRequested = true;
             escapeDown = keyboard.IsKeyDown(Keys.Escape);
+
+            if (backRequested != backDown)
+            {
+                SDL_JoystickSetVirtualButton(controller, BackButton, (byte)(backRequested ? 1 : 0));
+                SDL_JoystickUpdate();
+                backDown = backRequested;
+            }
+            backRequested = false;
 
             MouseState mouse = Mouse.GetState();
             Vector2 position = new Vector2(mouse.X, mouse.Y);
@@ -90,12 +99,11 @@ namespace VALLALIN
         }
 
         /// <summary>
-        /// Presses or releases the device's Back key.
+        /// Presses the device's Back key: the game sees it in its next update.
         /// </summary>
-        public void Back(bool pressed)
+        public void Back()
         {
-            backDown = pressed;
-            SDL_JoystickSetVirtualButton(controller, BackButton, (byte)(pressed ? 1 : 0));
+            backRequested = true;
         }
 
         /// <summary>

@@ -11,7 +11,10 @@ using VALLALIN.Core.GameObjects;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Localization;
 using VALLALIN.Core.Logic;
+using VALLALIN.Core.Particles;
+using VALLALIN.Core.Timer;
 using VALLALIN.Core.Widgets;
+using VALLALIN.Logic;
 using VALLALIN.Objects;
 using VALLALIN.Reels;
 using VALLALIN.UI;
@@ -35,6 +38,11 @@ namespace VALLALIN.GameScreens
         private WinAlertAnimation winAlert;
         private Notifier notifier;
         private CardGame cardGame;
+        private DialogBox dialogBox;
+        private ParticleLayer particles;
+        private SimpleTimer featureTimer = new SimpleTimer();
+        private volatile bool featureLoading;
+        private bool featureTotalShown;
 
         private GameState state = GameState.Normal;
         private bool backDown;
@@ -61,6 +69,13 @@ namespace VALLALIN.GameScreens
             notifier = new Notifier(manager, this);
             notifier.Visible = false;
 
+            // The free games' start dialog loads before each feature and unloads after it.
+            dialogBox = new DialogBox(manager, this, slotmachine);
+            dialogBox.Visible = false;
+            dialogBox.ManualLoading = true;
+
+            particles = new ParticleLayer(manager, this);
+
             cardGame = new CardGame(manager, this);
             cardGame.Visible = false;
             cardGame.OnWinRound += cardGame_OnPunkte;
@@ -83,6 +98,9 @@ namespace VALLALIN.GameScreens
             slotmachine.OnLineWin += slotmachine_OnLineWin;
             slotmachine.AfterWin += slotmachine_AfterWin;
             slotmachine.OnFinished += slotmachine_OnFinished;
+            slotmachine.AfterReelAnimationFeatureStart += slotmachine_AfterReelAnimationFeatureStart;
+            slotmachine.OnReelAnimationFeatureEndRotateSwitch += slotmachine_OnReelAnimationFeatureEndRotateSwitch;
+            slotmachine.AfterReelAnimationFeatureEnd += slotmachine_AfterReelAnimationFeatureEnd;
 
             manager.SoundManager.OnLoading += SoundManager_OnLoading;
         }
@@ -100,6 +118,10 @@ namespace VALLALIN.GameScreens
             e.SoundManager.LoadSound(content, "overlayopen");
             e.SoundManager.LoadSound(content, "overlayclose");
             e.SoundManager.LoadSound(content, "CardGame/CardCollectHalf");
+            e.SoundManager.LoadSound(content, "button");
+            e.SoundManager.LoadSound(content, "morefreespins");
+            e.SoundManager.LoadSound(content, "reelsrotate");
+            e.SoundManager.LoadMusic(content, "feature_loop");
         }
 
         /// <summary>
@@ -116,14 +138,18 @@ namespace VALLALIN.GameScreens
             manager.AddWidget(spotlights);
             manager.AddWidget(winAlert);
             manager.AddWidget(gameBar);
+            manager.AddWidget(dialogBox);
             manager.AddWidget(cardGame);
             manager.AddWidget(notifier);
+            manager.AddWidget(particles);
         }
 
         public override void RemovedFromManager()
         {
+            manager.RemoveWidget(particles);
             manager.RemoveWidget(notifier);
             manager.RemoveWidget(cardGame);
+            manager.RemoveWidget(dialogBox);
             manager.RemoveWidget(gameBar);
             manager.RemoveWidget(winAlert);
             manager.RemoveWidget(spotlights);
@@ -159,7 +185,7 @@ namespace VALLALIN.GameScreens
             switch (state)
             {
                 case GameState.Normal:
-                    if (slotmachine.AutoStart && CanStart)
+                    if ((slotmachine.AutoStart || slotmachine.Feature) && CanStart)
                         StartGame();
                     break;
                 case GameState.Collect:
@@ -172,6 +198,53 @@ namespace VALLALIN.GameScreens
                         state = GameState.GambleCards;
                         cardGame.StartGame(player.Logic.PunkteGewinn);
                         manager.FocusWidget(cardGame);
+                    }
+                    break;
+                case GameState.FeatureLoading:
+                    if (!featureLoading)
+                    {
+                        state = GameState.FeatureStartAnimation;
+                        slotmachine.StartReelFeatureStart(1);
+                        featureTimer.Start(TimeSpan.FromMilliseconds(400));
+                    }
+                    break;
+                case GameState.FeatureStartAnimation:
+                    featureTimer.Update(gameTime);
+                    if (!featureTimer.Enabled)
+                    {
+                        state = GameState.FeatureStart;
+                        dialogBox.ShowMessageBox(DialogBoxType.FeatureStart);
+                        state = GameState.FeatureStartWait;
+                    }
+                    break;
+                case GameState.FeatureStartWait:
+                    // The dialog closes once its start button has been pressed.
+                    if (dialogBox.EndMessageBox(true))
+                    {
+                        state = GameState.GameStarted;
+                        slotmachine.StartReelFeatureStart(-1);
+                    }
+                    break;
+                case GameState.FeatureEnd:
+                    // The total shows once a "more free spins" dialog of the last game is gone.
+                    if (!featureTotalShown)
+                    {
+                        if (!slotmachine.DialogBox.Visible)
+                        {
+                            featureTotalShown = true;
+                            slotmachine.DialogBox.PunkteGewinn = player.Logic.PunkteGewinn;
+                            slotmachine.DialogBox.Show(FeatureDlgType.Win);
+                            featureTimer.Start(TimeSpan.FromSeconds(2));
+                        }
+                    }
+                    else
+                    {
+                        featureTimer.Update(gameTime);
+                        if (!featureTimer.Enabled)
+                        {
+                            state = GameState.FeatureEndWait;
+                            slotmachine.StartReelFeatureEnd();
+                        }
                     }
                     break;
                 case GameState.GambleCards:
@@ -253,6 +326,8 @@ namespace VALLALIN.GameScreens
             player.ActionStartGame(slotmachine.Feature);
             slotmachine.Start();
             slotmachine.UpdateStatus_GoodLuck();
+            if (slotmachine.Feature)
+                UpdateFreeGamesText();
 
             state = GameState.GameStarted;
             ShowButtons(SlotGameBarButton.Stop, SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Gamble);
@@ -269,6 +344,10 @@ namespace VALLALIN.GameScreens
         /// </summary>
         private void EnterChoose()
         {
+            // Two scatters: the win goes with the player into the free games.
+            if (slotmachine.Feature || slotmachine.ScatterCount >= 2)
+                return;
+
             if (slotmachine.AutoStart)
             {
                 Collect();
@@ -339,6 +418,36 @@ namespace VALLALIN.GameScreens
                 Collect();
             else
                 EndRound();
+        }
+
+        /// <summary>
+        /// Two scatters: the bonus content loads on a thread, then the reels recede and the start
+        /// dialog waits for its button.
+        /// </summary>
+        private void StartFeature()
+        {
+            state = GameState.FeatureLoading;
+            slotmachine.UpdateStatus_Bonus();
+            gameBar.SwitchButton(new SlotGameBarButton[0]);
+
+            featureLoading = true;
+            manager.InGameLoading = true;
+            new System.Threading.Thread(() =>
+            {
+                slotmachine.LoadBonusContent(manager.ContentByName("feature"));
+                dialogBox.ManualLoadContent(manager.ContentByName("dialogbox"));
+                manager.InGameLoading = false;
+                featureLoading = false;
+            }).Start();
+        }
+
+        /// <summary>
+        /// The last free game is over: the feature's total is shown, then the reels flip back.
+        /// </summary>
+        private void EndFeature()
+        {
+            state = GameState.FeatureEnd;
+            featureTotalShown = false;
         }
 
         private void SetAutoStart(bool value)
@@ -482,8 +591,53 @@ namespace VALLALIN.GameScreens
             slotmachine.StopWinLineAnimation();
             winAlert.Stop();
 
-            if (state == GameState.GameStarted)
+            if (state != GameState.GameStarted)
+                return;
+
+            if (slotmachine.Feature)
+            {
+                if (slotmachine.FeatureCount > 0)
+                    state = GameState.Normal;
+                else
+                    EndFeature();
+            }
+            else if (slotmachine.ScatterCount >= 2)
+                StartFeature();
+            else
                 EndRound();
+        }
+
+        /// <summary>
+        /// The reels are back with the tower on the middle reel: the free games begin.
+        /// </summary>
+        private void slotmachine_AfterReelAnimationFeatureStart(object sender, EventArgs e)
+        {
+            slotmachine.Feature = true;
+            slotmachine.FeatureCount = PlayerLogic.FeatureFreeGames;
+            player.Logic.UpdateFreispiele(PlayerLogic.FeatureFreeGames);
+            player.Logic.FreispieleTotal = PlayerLogic.FeatureFreeGames;
+            player.ActionUpdateFeature(true);
+            UpdateFreeGamesText();
+
+            state = GameState.Normal;
+        }
+
+        private void slotmachine_OnReelAnimationFeatureEndRotateSwitch(object sender, EventArgs e)
+        {
+            slotmachine.Feature = false;
+            gameBar.FreeGames = false;
+        }
+
+        /// <summary>
+        /// The feature is over: its total is booked and the bonus content unloaded.
+        /// </summary>
+        private void slotmachine_AfterReelAnimationFeatureEnd(object sender, EventArgs e)
+        {
+            state = GameState.FeatureWin;
+            slotmachine.UnloadBonusContent();
+            manager.SoundManager.StopMusicLoop();
+            Collect();
+            player.ActionUpdateFeature(false);
         }
         #endregion
 
@@ -496,12 +650,64 @@ namespace VALLALIN.GameScreens
         }
 
         /// <summary>
+        /// Stars burst where the start dialog's button was touched.
+        /// </summary>
+        public void StartParticlesTouch(Vector2 position)
+        {
+            particles.Start(position);
+        }
+
+        /// <summary>
         /// Back from the menu: what was changed there (settings, name) is saved.
         /// </summary>
         private void menu_OnClose(object sender, EventArgs e)
         {
             PlayerAccount.Instance.SaveToIsolatedStorage();
             manager.SoundManager.ResumeMusicLoop();
+        }
+
+        /// <summary>
+        /// The stars of a touch, drawn above the other widgets of the game.
+        /// </summary>
+        private class ParticleLayer : Widget
+        {
+            private ParticleStarSystem stars = new ParticleStarSystem();
+            private Texture2D texture;
+
+            public ParticleLayer(IWidgetManager manager, IWidget parent)
+                : base(manager, parent)
+            {
+                stars.ParticleColor = Color.Gold;
+            }
+
+            public void Start(Vector2 position)
+            {
+                stars.Start(position, texture, 12, 0);
+            }
+
+            public override void LoadContent(ContentManager content)
+            {
+                texture = content.Load<Texture2D>("Textures/particleStar");
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                stars.Update(gameTime);
+                base.Update(gameTime);
+            }
+
+            public override void Draw(SpriteBatch spriteBatch)
+            {
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
+                try
+                {
+                    stars.Draw(spriteBatch);
+                }
+                finally
+                {
+                    spriteBatch.End();
+                }
+            }
         }
     }
 }

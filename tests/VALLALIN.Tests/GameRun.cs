@@ -159,7 +159,7 @@ namespace VALLALIN.Tests
 
         public void Back()
         {
-            Host.Back(true);
+            Host.Back();
             Frames(3);
         }
 
