@@ -13,6 +13,7 @@ using VALLALIN.Core.Localization;
 using VALLALIN.Core.Logic;
 using VALLALIN.Core.Particles;
 using VALLALIN.Core.Timer;
+using VALLALIN.Core.UI;
 using VALLALIN.Core.Widgets;
 using VALLALIN.Logic;
 using VALLALIN.Objects;
@@ -43,6 +44,13 @@ namespace VALLALIN.GameScreens
         private SimpleTimer featureTimer = new SimpleTimer();
         private volatile bool featureLoading;
         private bool featureTotalShown;
+
+        private TextureWidget paytablePage;
+        private TextureWidget rulesPage;
+        private MenuLabel rulesTitle;
+        private MenuLabel rulesText;
+        private Dictionary<SlotSymbol, ScoreText[]> pays = new Dictionary<SlotSymbol, ScoreText[]>();
+        private volatile bool paytableLoading;
 
         private GameState state = GameState.Normal;
         private bool backDown;
@@ -75,6 +83,8 @@ namespace VALLALIN.GameScreens
             dialogBox.ManualLoading = true;
 
             particles = new ParticleLayer(manager, this);
+
+            CreatePaytable();
 
             cardGame = new CardGame(manager, this);
             cardGame.Visible = false;
@@ -137,6 +147,15 @@ namespace VALLALIN.GameScreens
             manager.AddWidget(slotmachine);
             manager.AddWidget(spotlights);
             manager.AddWidget(winAlert);
+            manager.AddWidget(paytablePage);
+            manager.AddWidget(rulesPage);
+            manager.AddWidget(rulesTitle);
+            manager.AddWidget(rulesText);
+            foreach (ScoreText[] values in pays.Values)
+            {
+                foreach (ScoreText value in values)
+                    manager.AddWidget(value);
+            }
             manager.AddWidget(gameBar);
             manager.AddWidget(dialogBox);
             manager.AddWidget(cardGame);
@@ -151,6 +170,15 @@ namespace VALLALIN.GameScreens
             manager.RemoveWidget(cardGame);
             manager.RemoveWidget(dialogBox);
             manager.RemoveWidget(gameBar);
+            foreach (ScoreText[] values in pays.Values)
+            {
+                foreach (ScoreText value in values)
+                    manager.RemoveWidget(value);
+            }
+            manager.RemoveWidget(rulesText);
+            manager.RemoveWidget(rulesTitle);
+            manager.RemoveWidget(rulesPage);
+            manager.RemoveWidget(paytablePage);
             manager.RemoveWidget(winAlert);
             manager.RemoveWidget(spotlights);
             manager.RemoveWidget(slotmachine);
@@ -191,6 +219,10 @@ namespace VALLALIN.GameScreens
                 case GameState.Collect:
                     if (player.CollectingDone)
                         EndRound();
+                    break;
+                case GameState.PayTableLoading:
+                    if (!paytableLoading)
+                        ShowPaytable();
                     break;
                 case GameState.GambleCardsLoading:
                     if (!CardGame.IsLoading)
@@ -272,6 +304,8 @@ namespace VALLALIN.GameScreens
         {
             if (state == GameState.InsufficientFunds)
                 EnterNormal();
+            else if (state == GameState.PayTable)
+                ClosePaytable();
             else
                 menu.ShowMenu(true);
         }
@@ -508,12 +542,201 @@ namespace VALLALIN.GameScreens
                     }
                     break;
 
+                case SlotGameBarButton.Paytable:
+                    if (state == GameState.Normal)
+                        OpenPaytable();
+                    else if (state == GameState.PayTable)
+                        ClosePaytable();
+                    break;
+
+                case SlotGameBarButton.MoreInfo:
+                    if (state == GameState.PayTable)
+                        ShowRules(!rulesPage.Visible);
+                    break;
+
                 case SlotGameBarButton.Autostart:
                     SetAutoStart(!slotmachine.AutoStart);
                     if (slotmachine.AutoStart && state == GameState.Choose)
                         Collect();
                     break;
             }
+        }
+        #endregion
+
+        #region Paytable
+        /// <summary>
+        /// Where each symbol's pays stand on the paytable page: the bottom-right corners of the
+        /// values for 5, 4 and 3 of a kind (the scatter's for 2). The high symbols use the large
+        /// numbers.
+        /// </summary>
+        private void CreatePaytable()
+        {
+            manager.CreateContent("paytable", "Content");
+
+            paytablePage = new TextureWidget(manager, this);
+            paytablePage.TextureName = "Textures/Paytable/paytable";
+            rulesPage = new TextureWidget(manager, this);
+            rulesPage.TextureName = "Textures/Paytable/rules";
+
+            rulesTitle = new MenuLabel(manager, this);
+            rulesTitle.TopLeft = new Vector2(400, 30);
+            rulesText = new MenuLabel(manager, this);
+            rulesText.TopLeft = new Vector2(400, 90);
+            rulesText.LineSpacing = 28;
+
+            SlotSymbol[] high = { SlotSymbol.Cap, SlotSymbol.Diamond, SlotSymbol.Crown, SlotSymbol.Shield };
+            for (int i = 0; i < high.Length; i++)
+                pays[high[i]] = PayValues(true, 180 + 200 * i, 95, 40);
+
+            SlotSymbol[] low = { SlotSymbol.Ace, SlotSymbol.King, SlotSymbol.Queen, SlotSymbol.Jack, SlotSymbol.Ten, SlotSymbol.Nine };
+            for (int i = 0; i < low.Length; i++)
+                pays[low[i]] = PayValues(false, 200 + 220 * (i % 3), 250 + 90 * (i / 3), 28);
+
+            pays[SlotSymbol.Bonus] = new ScoreText[] { PayValue(false, 780, 300) };
+
+            foreach (Widget widget in new Widget[] { paytablePage, rulesPage })
+            {
+                widget.Visible = false;
+                widget.ManualLoading = true;
+            }
+            rulesTitle.Visible = false;
+            rulesText.Visible = false;
+        }
+
+        private ScoreText[] PayValues(bool large, int x, int y, int step)
+        {
+            return new ScoreText[] { PayValue(large, x, y), PayValue(large, x, y + step), PayValue(large, x, y + 2 * step) };
+        }
+
+        private ScoreText PayValue(bool large, int x, int y)
+        {
+            ScoreText value = large ? (ScoreText)new PayTableTextLarge(manager, this) : new PayTableTextSmall(manager, this);
+            value.X = x;
+            value.Y = y;
+            value.Visible = false;
+            return value;
+        }
+
+        /// <summary>
+        /// The pages' backgrounds load on a thread into their own content.
+        /// </summary>
+        private void OpenPaytable()
+        {
+            state = GameState.PayTableLoading;
+            ShowButtons(SlotGameBarButton.Paytable);
+            gameBar.DownButton(SlotGameBarButton.Paytable, true);
+
+            paytableLoading = true;
+            manager.InGameLoading = true;
+            new System.Threading.Thread(() =>
+            {
+                paytablePage.ManualLoadContent(manager.ContentByName("paytable"));
+                rulesPage.ManualLoadContent(manager.ContentByName("paytable"));
+                manager.InGameLoading = false;
+                paytableLoading = false;
+            }).Start();
+        }
+
+        /// <summary>
+        /// The pays for the current bet; those the last spin won are marked.
+        /// </summary>
+        private void ShowPaytable()
+        {
+            state = GameState.PayTable;
+            ShowButtons(SlotGameBarButton.Paytable, SlotGameBarButton.MoreInfo);
+
+            foreach (KeyValuePair<SlotSymbol, ScoreText[]> symbol in pays)
+            {
+                for (int i = 0; i < symbol.Value.Length; i++)
+                {
+                    int count = symbol.Key == SlotSymbol.Bonus ? 2 : 5 - i;
+                    symbol.Value[i].Value = PARS.Pay(symbol.Key, count, player.Logic.Einsatz);
+                    Highlight(symbol.Value[i], false);
+                }
+            }
+
+            foreach (PayLine line in slotmachine.PayLines.GetWinLines())
+            {
+                int count = 0;
+                SlotSymbol symbol = SlotSymbol.Bonus;
+                for (int i = 0; i < line.CellCount; i++)
+                {
+                    if (!line.Won(i))
+                        continue;
+                    count++;
+                    if (line.Symbol(i) < SlotSymbol.Tower1)
+                        symbol = line.Symbol(i);
+                }
+
+                ScoreText[] values;
+                if (pays.TryGetValue(symbol, out values))
+                    Highlight(values[symbol == SlotSymbol.Bonus ? 0 : 5 - count], true);
+            }
+
+            rulesTitle.Text = MultiLanguageSupport.GetLocalizedString("paytable_titel_rules");
+            rulesText.Text = string.Format(MultiLanguageSupport.GetLocalizedString("paytable_rules_text"), player.Logic.GambleLimit, player.Logic.MinEinsatz);
+
+            ShowRules(false);
+        }
+
+        private static void Highlight(ScoreText value, bool highlighted)
+        {
+            if (value is PayTableTextLarge)
+                ((PayTableTextLarge)value).Highlighted = highlighted;
+            else
+                ((PayTableTextSmall)value).Highlighted = highlighted;
+        }
+
+        /// <summary>
+        /// Switches between the pays and the rules page.
+        /// </summary>
+        private void ShowRules(bool rules)
+        {
+            TimeSpan fade = TimeSpan.FromMilliseconds(200);
+            Fade(paytablePage, !rules, fade);
+            foreach (ScoreText[] values in pays.Values)
+            {
+                foreach (ScoreText value in values)
+                    Fade(value, !rules, fade);
+            }
+            Fade(rulesPage, rules, fade);
+            if (rules)
+            {
+                rulesTitle.FadeInTransition(fade);
+                rulesText.FadeInTransition(fade);
+            }
+            else
+            {
+                rulesTitle.Visible = false;
+                rulesText.Visible = false;
+            }
+        }
+
+        private static void Fade(Widget widget, bool visible, TimeSpan time)
+        {
+            if (visible)
+                widget.FadeInTransition(time);
+            else
+                widget.Visible = false;
+        }
+
+        private void ClosePaytable()
+        {
+            paytablePage.Visible = false;
+            rulesPage.Visible = false;
+            rulesTitle.Visible = false;
+            rulesText.Visible = false;
+            foreach (ScoreText[] values in pays.Values)
+            {
+                foreach (ScoreText value in values)
+                    value.Visible = false;
+            }
+            paytablePage.UnLoadContent();
+            rulesPage.UnLoadContent();
+            manager.ContentByName("paytable").Unload();
+
+            gameBar.DownButton(SlotGameBarButton.Paytable, false);
+            EnterNormal();
         }
         #endregion
 

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using VALLALIN.Core.UI;
+using VALLALIN.GameScreens;
+using VALLALIN.Logic;
+using VALLALIN.Objects;
+using VALLALIN.UI.Menu;
+using Xunit;
+
+namespace VALLALIN.Tests
+{
+    public class PaytableTests
+    {
+        const float BarY = 446, PaytableX = 114, MoreInfoX = 681, BetIncX = 530;
+
+        static GameRun Play()
+        {
+            var run = new GameRun();
+            run.Tap(400, 235);
+            Assert.True(run.Until(() => !run.Menu.Visible));
+            return run;
+        }
+
+        static GameState State(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
+
+        static ScoreText Pay(GameRun run, SlotSymbol symbol, int count)
+        {
+            var pays = GameRun.Field<Dictionary<SlotSymbol, ScoreText[]>>(run.Screen, "pays");
+            return pays[symbol][5 - count];
+        }
+
+        [Fact]
+        public void ThePaysShownFollowTheBet()
+        {
+            using (var run = Play())
+            {
+                run.Tap(PaytableX, BarY);
+                Assert.True(run.Until(() => State(run) == GameState.PayTable));
+                Assert.True(Pay(run, SlotSymbol.Cap, 5).Visible);
+                Assert.Equal(PARS.Pay(SlotSymbol.Cap, 5, 40), Pay(run, SlotSymbol.Cap, 5).Value);
+                Assert.Equal(PARS.Pay(SlotSymbol.Nine, 3, 40), Pay(run, SlotSymbol.Nine, 3).Value);
+
+                run.Tap(PaytableX, BarY);
+                Assert.Equal(GameState.Normal, State(run));
+                Assert.False(Pay(run, SlotSymbol.Cap, 5).Visible);
+
+                run.Tap(BetIncX, BarY);
+                run.Tap(PaytableX, BarY);
+                Assert.True(run.Until(() => State(run) == GameState.PayTable));
+                Assert.Equal(PARS.Pay(SlotSymbol.Cap, 5, 60), Pay(run, SlotSymbol.Cap, 5).Value);
+                Assert.Equal(PARS.Pay(SlotSymbol.Nine, 3, 60), Pay(run, SlotSymbol.Nine, 3).Value);
+            }
+        }
+
+        [Fact]
+        public void TheRulesCarryTheGambleLimitAndTheMinimumBet()
+        {
+            using (var run = Play())
+            {
+                var logic = GameRun.Field<Player>(run.Screen, "player").Logic;
+                run.Tap(PaytableX, BarY);
+                Assert.True(run.Until(() => State(run) == GameState.PayTable));
+
+                run.Tap(MoreInfoX, BarY);
+                var rules = GameRun.Field<MenuLabel>(run.Screen, "rulesText");
+                Assert.True(rules.Visible);
+                Assert.False(Pay(run, SlotSymbol.Cap, 5).Visible);
+                Assert.Contains("up to " + logic.GambleLimit + ".", rules.Text);
+                Assert.Contains("bet is " + logic.MinEinsatz + ".", rules.Text);
+
+                run.Back();
+                Assert.Equal(GameState.Normal, State(run));
+                Assert.False(rules.Visible);
+            }
+        }
+    }
+}
