@@ -412,6 +412,10 @@ namespace VALLALIN
             MultiLanguageSupport.AddLocalizedString("de", "shop_success", "Vielen Dank! Kauf erfolgreich abgeschlossen.");
             MultiLanguageSupport.AddLocalizedString("en", "shop_success", "Thank you! Purchase successfully completed.");            
 
+            // {0} is the number of free credits.
+            MultiLanguageSupport.AddLocalizedString("de", "free_credits", "Gratis-Credits erhalten: {0}");
+            MultiLanguageSupport.AddLocalizedString("en", "free_credits", "Free credits received: {0}");
+
             MultiLanguageSupport.AddLocalizedString("de", "gamble_step", "RISIKO CHANCE {0} VON {1}");
             MultiLanguageSupport.AddLocalizedString("en", "gamble_step", "GAMBLE CHANCE {0} OF {1}");
 

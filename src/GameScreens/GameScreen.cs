@@ -12,6 +12,7 @@ using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Localization;
 using VALLALIN.Core.Logic;
 using VALLALIN.Core.Particles;
+using VALLALIN.Core.Store;
 using VALLALIN.Core.Timer;
 using VALLALIN.Core.UI;
 using VALLALIN.Core.Widgets;
@@ -39,6 +40,7 @@ namespace VALLALIN.GameScreens
         private WinAlertAnimation winAlert;
         private Notifier notifier;
         private CardGame cardGame;
+        private StoreDialog storeDialog;
         private DialogBox dialogBox;
         private ParticleLayer particles;
         private SimpleTimer featureTimer = new SimpleTimer();
@@ -85,6 +87,11 @@ namespace VALLALIN.GameScreens
             particles = new ParticleLayer(manager, this);
 
             CreatePaytable();
+
+            storeDialog = new StoreDialog(manager, this);
+            storeDialog.Visible = false;
+            PlayerAccount.Instance.OnFreeCreditsReceived += PlayerAccount_OnFreeCreditsReceived;
+            StoreManager.OnCreditsPurchased += StoreManager_OnCreditsPurchased;
 
             cardGame = new CardGame(manager, this);
             cardGame.Visible = false;
@@ -159,6 +166,7 @@ namespace VALLALIN.GameScreens
             manager.AddWidget(gameBar);
             manager.AddWidget(dialogBox);
             manager.AddWidget(cardGame);
+            manager.AddWidget(storeDialog);
             manager.AddWidget(notifier);
             manager.AddWidget(particles);
         }
@@ -167,6 +175,7 @@ namespace VALLALIN.GameScreens
         {
             manager.RemoveWidget(particles);
             manager.RemoveWidget(notifier);
+            manager.RemoveWidget(storeDialog);
             manager.RemoveWidget(cardGame);
             manager.RemoveWidget(dialogBox);
             manager.RemoveWidget(gameBar);
@@ -303,7 +312,7 @@ namespace VALLALIN.GameScreens
         protected void DoBack()
         {
             if (state == GameState.InsufficientFunds)
-                EnterNormal();
+                CloseStore();
             else if (state == GameState.PayTable)
                 ClosePaytable();
             else
@@ -351,8 +360,7 @@ namespace VALLALIN.GameScreens
 
             if (!player.CanPlay)
             {
-                SetAutoStart(false);
-                state = GameState.InsufficientFunds;
+                EnterInsufficientFunds();
                 return;
             }
 
@@ -370,6 +378,27 @@ namespace VALLALIN.GameScreens
             gameBar.EnableButton(SlotGameBarButton.BetDec, false);
             gameBar.EnableButton(SlotGameBarButton.Gamble, false);
             gameBar.DownButton(SlotGameBarButton.Stop, false);
+        }
+
+        /// <summary>
+        /// Too few credits for the bet: the wait for free credits starts (unless it runs already)
+        /// and the store dialog shows it, with the offer to buy credits.
+        /// </summary>
+        private void EnterInsufficientFunds()
+        {
+            SetAutoStart(false);
+            state = GameState.InsufficientFunds;
+            gameBar.Enabled = false;
+            if (!PlayerAccount.Instance.NeedWait)
+                PlayerAccount.Instance.Net_UpdateWait(1);
+            storeDialog.BeginShow();
+        }
+
+        private void CloseStore()
+        {
+            storeDialog.Close();
+            gameBar.Enabled = true;
+            EnterNormal();
         }
 
         /// <summary>
@@ -560,6 +589,24 @@ namespace VALLALIN.GameScreens
                         Collect();
                     break;
             }
+        }
+        #endregion
+
+        #region Credits
+        private void PlayerAccount_OnFreeCreditsReceived(object sender, EventArgs e)
+        {
+            player.ActionRefill();
+            notifier.Show(string.Format(MultiLanguageSupport.GetLocalizedString("free_credits"), PlayerAccount.Instance.RefillValue), TimeSpan.FromSeconds(3));
+            if (state == GameState.InsufficientFunds)
+                CloseStore();
+        }
+
+        private void StoreManager_OnCreditsPurchased(object sender, EventArgs e)
+        {
+            player.ActionRefill();
+            notifier.Show(MultiLanguageSupport.GetLocalizedString("shop_success"), TimeSpan.FromSeconds(3));
+            if (state == GameState.InsufficientFunds)
+                CloseStore();
         }
         #endregion
 
