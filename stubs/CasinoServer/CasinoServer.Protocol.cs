@@ -31,9 +31,6 @@ namespace CasinoServer
         readonly List<CasinoRequest> requests = new List<CasinoRequest>();
         int nextUserNo = 1;
 
-        /// <summary>The server's time (local). Tests may replace it to let waits run out.</summary>
-        public Func<DateTime> Clock { get; set; }
-
         /// <summary>A copy of the account with this user ID, or null.</summary>
         public CasinoPlayer Player(string userId)
         {
@@ -44,29 +41,12 @@ namespace CasinoServer
             }
         }
 
-        /// <summary>Copies of all accounts, by user number.</summary>
-        public IList<CasinoPlayer> Players()
-        {
-            lock (sync)
-            {
-                return players.Values.OrderBy(p => p.UserNo).Select(p => p.Copy()).ToList();
-            }
-        }
-
         /// <summary>Copies of all rows of a jackpot (the client's is "VALLALIN") in reply order.</summary>
         public IList<HighscoreRow> Highscores(string jackpotId)
         {
             lock (sync)
             {
                 return SortedRows(jackpotId).Select(r => r.Copy()).ToList();
-            }
-        }
-
-        public IList<PurchaseRecord> Purchases()
-        {
-            lock (sync)
-            {
-                return purchases.ToList();
             }
         }
 
@@ -152,7 +132,7 @@ namespace CasinoServer
         // ';' inside a name, product list or receipt survives.
         string Gaming(string function, string[] f)
         {
-            DateTime now = Clock();
+            DateTime now = DateTime.Now;
             CasinoPlayer p;
             players.TryGetValue(f[0], out p);
             int value;
@@ -253,7 +233,7 @@ namespace CasinoServer
                     int score;
                     if (playerId.Length == 0 || !int.TryParse(Arg(args, "highscore"), NumberStyles.Integer, Inv, out score))
                         return "-1";
-                    DateTime today = Clock().Date;
+                    DateTime today = DateTime.Now.Date;
                     HighscoreRow row = rows.FirstOrDefault(r => r.PlayerId == playerId && r.Date == today);
                     if (row == null)
                     {

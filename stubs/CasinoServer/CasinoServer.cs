@@ -1,6 +1,6 @@
 // Stand-in for the game's online casino server: the HTTP side. A small HTTP/1.1 listener on
 // 127.0.0.1 that takes both absolute-form requests (the game sends those when HTTP_PROXY
-// points here) and origin-form ones, with keep-alive, Content-Length and chunked bodies.
+// points here) and origin-form ones, with Content-Length and chunked bodies, one per connection.
 // Every answer is HTTP 200 with a text body; CasinoServer.Protocol.cs makes the body.
 using System;
 using System.Collections.Generic;
@@ -30,18 +30,12 @@ namespace CasinoServer
             if (port < 0 || port > 65535)
                 throw new ArgumentOutOfRangeException("port");
             this.port = port;
-            Clock = () => DateTime.Now;
         }
 
         /// <summary>The port listened on (the chosen one after Start with port 0).</summary>
         public int Port
         {
             get { return port; }
-        }
-
-        public bool IsRunning
-        {
-            get { lock (runLock) { return listener != null; } }
         }
 
         public void Start()
@@ -123,7 +117,8 @@ namespace CasinoServer
             }
         }
 
-        // One connection: requests in turn until the peer closes or asks to.
+        // One connection, one request: the answer says Connection: close, so a client never
+        // holds a connection that a Stop would leave dead.
         void Serve(TcpClient client)
         {
             try
@@ -132,23 +127,17 @@ namespace CasinoServer
                 NetworkStream net = client.GetStream();
                 // Reads only: a BufferedStream cannot switch to writing on a non-seekable stream.
                 Stream input = new BufferedStream(net);
-                while (true)
+                string[] start;
+                Dictionary<string, string> headers;
+                if (ReadHead(input, out start, out headers))
                 {
-                    string[] start;
-                    Dictionary<string, string> headers;
-                    if (!ReadHead(input, out start, out headers))
-                        break;
                     byte[] body = ReadBody(input, net, headers);
-                    bool keepAlive = KeepAlive(start[2], headers);
                     byte[] reply = Encoding.UTF8.GetBytes(Answer(start[1], body));
                     string head = "HTTP/1.1 200 OK\r\nContent-Type: text/plain; charset=utf-8\r\nContent-Length: "
-                        + reply.Length.ToString(CultureInfo.InvariantCulture)
-                        + (keepAlive ? "\r\nConnection: keep-alive\r\n\r\n" : "\r\nConnection: close\r\n\r\n");
+                        + reply.Length.ToString(CultureInfo.InvariantCulture) + "\r\nConnection: close\r\n\r\n";
                     byte[] headBytes = Encoding.ASCII.GetBytes(head);
                     net.Write(headBytes, 0, headBytes.Length);
                     net.Write(reply, 0, reply.Length);
-                    if (!keepAlive)
-                        break;
                 }
             }
             catch (Exception)
@@ -230,16 +219,6 @@ namespace CasinoServer
             {
             }
             return body.ToArray();
-        }
-
-        static bool KeepAlive(string version, Dictionary<string, string> headers)
-        {
-            string connection;
-            headers.TryGetValue("Connection", out connection);
-            connection = (connection ?? "").ToLowerInvariant();
-            if (version == "HTTP/1.0")
-                return connection.Contains("keep-alive");
-            return !connection.Contains("close");
         }
 
         // A CRLF (or LF) terminated line as Latin-1; null at the end of the stream.

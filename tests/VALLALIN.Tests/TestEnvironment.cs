@@ -13,6 +13,8 @@ namespace VALLALIN.Tests
     /// </summary>
     static class TestEnvironment
     {
+        public static readonly CasinoServer.CasinoServer Server = new CasinoServer.CasinoServer(0);
+
         public static readonly string Home = Path.Combine(Path.GetTempPath(), "vallalin-tests-" + Guid.NewGuid().ToString("N"));
 
         [ModuleInitializer]
@@ -21,8 +23,11 @@ namespace VALLALIN.Tests
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
-            // The game's server calls go to a closed local port: the runs are offline.
-            Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:1");
+            // The game's server calls go to the casino server stand-in on a free local port; it
+            // is stopped (the runs are offline) except in the tests that start it.
+            Server.Start();
+            Server.Stop();
+            Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + Server.Port);
         }
     }
 }
