@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -44,7 +45,7 @@ namespace VALLALIN.GameScreens
         private DialogBox dialogBox;
         private ParticleLayer particles;
         private SimpleTimer featureTimer = new SimpleTimer();
-        private volatile bool featureLoading;
+        private volatile bool contentLoading;
         private bool featureTotalShown;
 
         private TextureWidget paytablePage;
@@ -52,7 +53,6 @@ namespace VALLALIN.GameScreens
         private MenuLabel rulesTitle;
         private MenuLabel rulesText;
         private Dictionary<SlotSymbol, ScoreText[]> pays = new Dictionary<SlotSymbol, ScoreText[]>();
-        private volatile bool paytableLoading;
 
         private GameState state = GameState.Normal;
         private bool backDown;
@@ -230,7 +230,7 @@ namespace VALLALIN.GameScreens
                         EndRound();
                     break;
                 case GameState.PayTableLoading:
-                    if (!paytableLoading)
+                    if (!contentLoading)
                         ShowPaytable();
                     break;
                 case GameState.GambleCardsLoading:
@@ -242,7 +242,7 @@ namespace VALLALIN.GameScreens
                     }
                     break;
                 case GameState.FeatureLoading:
-                    if (!featureLoading)
+                    if (!contentLoading)
                     {
                         state = GameState.FeatureStartAnimation;
                         slotmachine.StartReelFeatureStart(1);
@@ -253,7 +253,6 @@ namespace VALLALIN.GameScreens
                     featureTimer.Update(gameTime);
                     if (!featureTimer.Enabled)
                     {
-                        state = GameState.FeatureStart;
                         dialogBox.ShowMessageBox(DialogBoxType.FeatureStart);
                         state = GameState.FeatureStartWait;
                     }
@@ -320,14 +319,20 @@ namespace VALLALIN.GameScreens
         }
 
         /// <summary>
-        /// The app goes to the background: autoplay stops, a win on the meter is booked, the
-        /// account is saved and the music pauses.
+        /// The app goes to the background: autoplay stops, a win on the meter or in the gamble is
+        /// booked, the account is saved and the music pauses.
         /// </summary>
         public void DoDeactivated()
         {
             SetAutoStart(false);
             if (state == GameState.Choose)
                 Collect();
+            else if (state == GameState.GambleCards)
+            {
+                if (!cardGame.GameOver)
+                    cardGame.Collect();
+                EndGamble();
+            }
             PlayerAccount.Instance.SaveToIsolatedStorage();
             manager.SoundManager.PauseMusicLoop();
         }
@@ -493,15 +498,11 @@ namespace VALLALIN.GameScreens
             slotmachine.UpdateStatus_Bonus();
             gameBar.SwitchButton(new SlotGameBarButton[0]);
 
-            featureLoading = true;
-            manager.InGameLoading = true;
-            new System.Threading.Thread(() =>
+            LoadInBackground(() =>
             {
                 slotmachine.LoadBonusContent(manager.ContentByName("feature"));
                 dialogBox.ManualLoadContent(manager.ContentByName("dialogbox"));
-                manager.InGameLoading = false;
-                featureLoading = false;
-            }).Start();
+            });
         }
 
         /// <summary>
@@ -511,6 +512,22 @@ namespace VALLALIN.GameScreens
         {
             state = GameState.FeatureEnd;
             featureTotalShown = false;
+        }
+
+        /// <summary>
+        /// Loads content on a thread, as the game's other loaders do; Update waits for
+        /// contentLoading to clear.
+        /// </summary>
+        private void LoadInBackground(Action load)
+        {
+            contentLoading = true;
+            manager.InGameLoading = true;
+            new Thread(() =>
+            {
+                load();
+                manager.InGameLoading = false;
+                contentLoading = false;
+            }).Start();
         }
 
         private void SetAutoStart(bool value)
@@ -673,15 +690,11 @@ namespace VALLALIN.GameScreens
             ShowButtons(SlotGameBarButton.Paytable);
             gameBar.DownButton(SlotGameBarButton.Paytable, true);
 
-            paytableLoading = true;
-            manager.InGameLoading = true;
-            new System.Threading.Thread(() =>
+            LoadInBackground(() =>
             {
                 paytablePage.ManualLoadContent(manager.ContentByName("paytable"));
                 rulesPage.ManualLoadContent(manager.ContentByName("paytable"));
-                manager.InGameLoading = false;
-                paytableLoading = false;
-            }).Start();
+            });
         }
 
         /// <summary>
