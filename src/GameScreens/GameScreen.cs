@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 using Microsoft.Xna.Framework;
@@ -158,11 +159,8 @@ namespace VALLALIN.GameScreens
             manager.AddWidget(rulesPage);
             manager.AddWidget(rulesTitle);
             manager.AddWidget(rulesText);
-            foreach (ScoreText[] values in pays.Values)
-            {
-                foreach (ScoreText value in values)
-                    manager.AddWidget(value);
-            }
+            foreach (ScoreText value in AllPays)
+                manager.AddWidget(value);
             manager.AddWidget(gameBar);
             manager.AddWidget(dialogBox);
             manager.AddWidget(cardGame);
@@ -179,11 +177,8 @@ namespace VALLALIN.GameScreens
             manager.RemoveWidget(cardGame);
             manager.RemoveWidget(dialogBox);
             manager.RemoveWidget(gameBar);
-            foreach (ScoreText[] values in pays.Values)
-            {
-                foreach (ScoreText value in values)
-                    manager.RemoveWidget(value);
-            }
+            foreach (ScoreText value in AllPays)
+                manager.RemoveWidget(value);
             manager.RemoveWidget(rulesText);
             manager.RemoveWidget(rulesTitle);
             manager.RemoveWidget(rulesPage);
@@ -349,8 +344,8 @@ namespace VALLALIN.GameScreens
         private void EnterNormal()
         {
             state = GameState.Normal;
-            ShowButtons(SlotGameBarButton.Start, SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Autostart, SlotGameBarButton.Gamble);
-            gameBar.EnableButton(SlotGameBarButton.Gamble, false);
+            ShowButtons(new[] { SlotGameBarButton.Start, SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Autostart },
+                SlotGameBarButton.Gamble);
             slotmachine.UpdateStatus_GameOver();
         }
 
@@ -377,11 +372,8 @@ namespace VALLALIN.GameScreens
                 UpdateFreeGamesText();
 
             state = GameState.GameStarted;
-            ShowButtons(SlotGameBarButton.Stop, SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Gamble);
-            gameBar.EnableButton(SlotGameBarButton.Paytable, false);
-            gameBar.EnableButton(SlotGameBarButton.BetInc, false);
-            gameBar.EnableButton(SlotGameBarButton.BetDec, false);
-            gameBar.EnableButton(SlotGameBarButton.Gamble, false);
+            ShowButtons(new[] { SlotGameBarButton.Stop },
+                SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Gamble);
             gameBar.DownButton(SlotGameBarButton.Stop, false);
         }
 
@@ -423,7 +415,7 @@ namespace VALLALIN.GameScreens
             }
 
             state = GameState.Choose;
-            ShowButtons(SlotGameBarButton.Collect, SlotGameBarButton.Gamble, SlotGameBarButton.Autostart);
+            ShowButtons(new[] { SlotGameBarButton.Collect, SlotGameBarButton.Gamble, SlotGameBarButton.Autostart });
             gameBar.EnableButton(SlotGameBarButton.Gamble, player.CanGamble);
             gameBar.BlinkButton(SlotGameBarButton.Gamble, player.CanGamble);
             slotmachine.UpdateStatus_Gamble();
@@ -438,10 +430,8 @@ namespace VALLALIN.GameScreens
             player.ActionUpdatePunkteKonto(true);
 
             state = GameState.Collect;
-            ShowButtons(SlotGameBarButton.Start, SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec, SlotGameBarButton.Autostart);
-            gameBar.EnableButton(SlotGameBarButton.Paytable, false);
-            gameBar.EnableButton(SlotGameBarButton.BetInc, false);
-            gameBar.EnableButton(SlotGameBarButton.BetDec, false);
+            ShowButtons(new[] { SlotGameBarButton.Start, SlotGameBarButton.Autostart },
+                SlotGameBarButton.Paytable, SlotGameBarButton.BetInc, SlotGameBarButton.BetDec);
         }
 
         /// <summary>
@@ -541,13 +531,15 @@ namespace VALLALIN.GameScreens
         }
 
         /// <summary>
-        /// Shows exactly the given buttons, enabled.
+        /// Shows exactly the given buttons: the first ones enabled, the others disabled.
         /// </summary>
-        private void ShowButtons(params SlotGameBarButton[] buttons)
+        private void ShowButtons(SlotGameBarButton[] enabled, params SlotGameBarButton[] disabled)
         {
-            gameBar.SwitchButton(buttons);
-            foreach (SlotGameBarButton button in buttons)
+            gameBar.SwitchButton(enabled.Concat(disabled).ToArray());
+            foreach (SlotGameBarButton button in enabled)
                 gameBar.EnableButton(button, true);
+            foreach (SlotGameBarButton button in disabled)
+                gameBar.EnableButton(button, false);
         }
 
         private void gameBar_OnButtonClick(object sender, SlotGameBarEventArgs e)
@@ -667,6 +659,14 @@ namespace VALLALIN.GameScreens
             rulesText.Visible = false;
         }
 
+        /// <summary>
+        /// Every pay value on the paytable page.
+        /// </summary>
+        private IEnumerable<ScoreText> AllPays
+        {
+            get { return pays.Values.SelectMany(values => values); }
+        }
+
         private ScoreText[] PayValues(bool large, int x, int y, int step)
         {
             return new ScoreText[] { PayValue(large, x, y), PayValue(large, x, y + step), PayValue(large, x, y + 2 * step) };
@@ -687,7 +687,7 @@ namespace VALLALIN.GameScreens
         private void OpenPaytable()
         {
             state = GameState.PayTableLoading;
-            ShowButtons(SlotGameBarButton.Paytable);
+            ShowButtons(new[] { SlotGameBarButton.Paytable });
             gameBar.DownButton(SlotGameBarButton.Paytable, true);
 
             LoadInBackground(() =>
@@ -703,7 +703,7 @@ namespace VALLALIN.GameScreens
         private void ShowPaytable()
         {
             state = GameState.PayTable;
-            ShowButtons(SlotGameBarButton.Paytable, SlotGameBarButton.MoreInfo);
+            ShowButtons(new[] { SlotGameBarButton.Paytable, SlotGameBarButton.MoreInfo });
 
             foreach (KeyValuePair<SlotSymbol, ScoreText[]> symbol in pays)
             {
@@ -754,11 +754,8 @@ namespace VALLALIN.GameScreens
         {
             TimeSpan fade = TimeSpan.FromMilliseconds(200);
             Fade(paytablePage, !rules, fade);
-            foreach (ScoreText[] values in pays.Values)
-            {
-                foreach (ScoreText value in values)
-                    Fade(value, !rules, fade);
-            }
+            foreach (ScoreText value in AllPays)
+                Fade(value, !rules, fade);
             Fade(rulesPage, rules, fade);
             if (rules)
             {
@@ -786,11 +783,8 @@ namespace VALLALIN.GameScreens
             rulesPage.Visible = false;
             rulesTitle.Visible = false;
             rulesText.Visible = false;
-            foreach (ScoreText[] values in pays.Values)
-            {
-                foreach (ScoreText value in values)
-                    value.Visible = false;
-            }
+            foreach (ScoreText value in AllPays)
+                value.Visible = false;
             paytablePage.UnLoadContent();
             rulesPage.UnLoadContent();
             manager.ContentByName("paytable").Unload();

@@ -10,32 +10,29 @@ namespace VALLALIN.Tests
     {
         const float BarY = 446, StartX = 757, DialogButtonX = 400, DialogButtonY = 194;
 
-        static GameState State(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
-
         [Fact]
         public void TwoScattersStartFreeGamesThatATowerExtendsAndWhoseTotalIsBookedOnce()
         {
             using (var run = new GameRun())
             {
-                run.Tap(400, 235);
-                Assert.True(run.Until(() => !run.Menu.Visible));
-                var player = GameRun.Field<Player>(run.Screen, "player");
-                var reels = GameRun.Field<Slotmachine>(run.Screen, "slotmachine");
+                run.Play();
+                var player = run.Player;
+                var reels = run.Reels;
 
                 GameRun.NextSpin((m, lines) => m.ScatterCount >= 2 && !m.HasMystery(false) && !m.WildFeature, player.Logic.Einsatz);
                 run.Tap(StartX, BarY);
-                Assert.True(run.Until(() => State(run) == GameState.FeatureStartWait, 600));
+                Assert.True(run.Until(() => run.State == GameState.FeatureStartWait, 600));
 
                 run.Tap(DialogButtonX, DialogButtonY);
-                Assert.True(run.Until(() => reels.Feature && State(run) == GameState.GameStarted, 300));
+                Assert.True(run.Until(() => reels.Feature && run.State == GameState.GameStarted, 300));
                 int credits = player.Logic.PunkteKonto;
                 Assert.Equal(PlayerLogic.FeatureFreeGames - 1, reels.FeatureCount);
                 Assert.Equal(PlayerLogic.FeatureFreeGames, player.Logic.FreispieleTotal);
 
                 // The next free game shows the tower trigger: one free game more.
-                Assert.True(run.Until(() => State(run) == GameState.Normal, 600));
+                Assert.True(run.Until(() => run.State == GameState.Normal, 600));
                 GameRun.NextSpin((m, lines) => m.WildFeature && !m.HasMystery(true), player.Logic.Einsatz, true);
-                Assert.True(run.Until(() => State(run) == GameState.GameStarted));
+                Assert.True(run.Until(() => run.State == GameState.GameStarted));
                 Assert.Equal(credits, player.Logic.PunkteKonto);
                 Assert.Equal(PlayerLogic.FeatureFreeGames - 2, reels.FeatureCount);
 
@@ -44,11 +41,11 @@ namespace VALLALIN.Tests
 
                 // Make this free game the last one.
                 reels.FeatureCount = 0;
-                Assert.True(run.Until(() => State(run) == GameState.FeatureEnd, 600));
+                Assert.True(run.Until(() => run.State == GameState.FeatureEnd, 600));
                 int total = player.Logic.PunkteGewinn;
                 Assert.Equal(credits, player.Logic.PunkteKonto);
 
-                Assert.True(run.Until(() => State(run) == GameState.Normal, 600));
+                Assert.True(run.Until(() => run.State == GameState.Normal, 600));
                 run.Frames(30);
                 Assert.False(reels.Feature);
                 Assert.Equal(credits + total, player.Logic.PunkteKonto);

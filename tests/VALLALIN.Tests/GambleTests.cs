@@ -17,26 +17,23 @@ namespace VALLALIN.Tests
         static GameRun Gamble(out CardGame cardGame)
         {
             var run = new GameRun();
-            run.Tap(400, 235);
-            Assert.True(run.Until(() => !run.Menu.Visible));
-            var player = GameRun.Field<Player>(run.Screen, "player");
+            run.Play();
+            var player = run.Player;
 
             GameRun.NextSpin((m, lines) => GameRun.Plain(m) && lines.WinCount > 0 && lines.WinCount <= 2 && lines.WinType == -1, player.Logic.Einsatz);
             run.Tap(StartX, BarY);
-            Assert.True(run.Until(() => State(run) == GameState.Choose));
+            Assert.True(run.Until(() => run.State == GameState.Choose));
 
             run.Tap(GambleX, BarY);
             var game = cardGame = GameRun.Field<CardGame>(run.Screen, "cardGame");
-            Assert.True(run.Until(() => State(run) == GameState.GambleCards && GameRun.Field<CardColorState>(game, "colorState").Enabled));
+            Assert.True(run.Until(() => run.State == GameState.GambleCards && GameRun.Field<CardColorState>(game, "colorState").Enabled));
             Assert.Same(game, run.Manager.FocusedWidget);
             return run;
         }
 
-        static GameState State(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
+        static int Meter(GameRun run) { return run.Player.Logic.PunkteGewinn; }
 
-        static int Meter(GameRun run) { return GameRun.Field<Player>(run.Screen, "player").Logic.PunkteGewinn; }
-
-        static int Credits(GameRun run) { return GameRun.Field<Player>(run.Screen, "player").Logic.PunkteKonto; }
+        static int Credits(GameRun run) { return run.Player.Logic.PunkteKonto; }
 
         static void Guess(GameRun run, CardGame game, bool right)
         {
@@ -69,7 +66,7 @@ namespace VALLALIN.Tests
                 Guess(run, game, false);
                 Assert.True(game.GameOver);
                 Assert.Equal(0, Meter(run));
-                Assert.True(run.Until(() => State(run) == GameState.Normal, 200));
+                Assert.True(run.Until(() => run.State == GameState.Normal, 200));
                 Assert.Equal(credits + prize - prize / 2, Credits(run));
             }
         }
@@ -89,7 +86,7 @@ namespace VALLALIN.Tests
                 Assert.Equal(14000, Meter(run));
 
                 run.Back();
-                Assert.True(run.Until(() => State(run) == GameState.Normal));
+                Assert.True(run.Until(() => run.State == GameState.Normal));
                 Assert.Equal(credits + 14000, Credits(run));
                 Assert.Same(run.Screen, run.Manager.FocusedWidget);
             }

@@ -9,6 +9,8 @@ using VALLALIN.Core.RNG;
 using VALLALIN.Logic;
 using VALLALIN.Core.Widgets;
 using VALLALIN.GameScreens;
+using VALLALIN.Objects;
+using VALLALIN.Reels;
 using VALLALIN.UI.Menu;
 using Xunit;
 
@@ -51,6 +53,21 @@ namespace VALLALIN.Tests
         internal MainMenu Menu { get { return Field<MainMenu>(Game, "menuScreen"); } }
 
         internal GameScreen Screen { get { return Field<GameScreen>(Game, "gameScreen"); } }
+
+        internal GameState State { get { return Field<GameState>(Screen, "state"); } }
+
+        internal Player Player { get { return Field<Player>(Screen, "player"); } }
+
+        internal Slotmachine Reels { get { return Field<Slotmachine>(Screen, "slotmachine"); } }
+
+        /// <summary>
+        /// Play on the menu's first page: the menu closes and the game has the focus.
+        /// </summary>
+        public void Play()
+        {
+            Tap(400, 235);
+            Assert.True(Until(() => !Menu.Visible));
+        }
 
         public static T Field<T>(object owner, string name)
         {

@@ -47,18 +47,15 @@ namespace VALLALIN.Tests
             });
         }
 
-        static GameState State(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
-
         /// <summary>
         /// Plays one spin without a win from the game screen, then opens the menu's highscore page.
         /// </summary>
         static HighScorePage SpinAndOpenHighscore(GameRun run)
         {
-            run.Tap(400, 235);
-            Assert.True(run.Until(() => !run.Menu.Visible));
+            run.Play();
             GameRun.NextSpin((m, lines) => GameRun.Plain(m) && lines.WinCount == 0, 40);
             run.Tap(StartX, BarY);
-            Assert.True(run.Until(() => State(run) == GameState.Normal && run.Manager.FocusedWidget == run.Screen));
+            Assert.True(run.Until(() => run.State == GameState.Normal && run.Manager.FocusedWidget == run.Screen));
 
             run.Back();
             Assert.True(run.Until(() => run.Menu.IsActive));
@@ -81,7 +78,7 @@ namespace VALLALIN.Tests
                 Assert.Equal("Srv", PlayerAccount.Instance.PlayerName);
                 Assert.Equal(5, PlayerAccount.Instance.Punktekonto);
                 Assert.True(PlayerAccount.Instance.WaitTime > TimeSpan.FromMinutes(59));
-                Assert.True(run.Until(() => GameRun.Field<Player>(run.Screen, "player").Logic.PunkteKonto == 5));
+                Assert.True(run.Until(() => run.Player.Logic.PunkteKonto == 5));
             }
 
             PlayerAccount.ReleaseInstance();

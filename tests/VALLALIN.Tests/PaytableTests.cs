@@ -15,12 +15,9 @@ namespace VALLALIN.Tests
         static GameRun Play()
         {
             var run = new GameRun();
-            run.Tap(400, 235);
-            Assert.True(run.Until(() => !run.Menu.Visible));
+            run.Play();
             return run;
         }
-
-        static GameState State(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
 
         static ScoreText Pay(GameRun run, SlotSymbol symbol, int count)
         {
@@ -34,18 +31,18 @@ namespace VALLALIN.Tests
             using (var run = Play())
             {
                 run.Tap(PaytableX, BarY);
-                Assert.True(run.Until(() => State(run) == GameState.PayTable));
+                Assert.True(run.Until(() => run.State == GameState.PayTable));
                 Assert.True(Pay(run, SlotSymbol.Cap, 5).Visible);
                 Assert.Equal(PARS.Pay(SlotSymbol.Cap, 5, 40), Pay(run, SlotSymbol.Cap, 5).Value);
                 Assert.Equal(PARS.Pay(SlotSymbol.Nine, 3, 40), Pay(run, SlotSymbol.Nine, 3).Value);
 
                 run.Tap(PaytableX, BarY);
-                Assert.Equal(GameState.Normal, State(run));
+                Assert.Equal(GameState.Normal, run.State);
                 Assert.False(Pay(run, SlotSymbol.Cap, 5).Visible);
 
                 run.Tap(BetIncX, BarY);
                 run.Tap(PaytableX, BarY);
-                Assert.True(run.Until(() => State(run) == GameState.PayTable));
+                Assert.True(run.Until(() => run.State == GameState.PayTable));
                 Assert.Equal(PARS.Pay(SlotSymbol.Cap, 5, 60), Pay(run, SlotSymbol.Cap, 5).Value);
                 Assert.Equal(PARS.Pay(SlotSymbol.Nine, 3, 60), Pay(run, SlotSymbol.Nine, 3).Value);
             }
@@ -56,9 +53,9 @@ namespace VALLALIN.Tests
         {
             using (var run = Play())
             {
-                var logic = GameRun.Field<Player>(run.Screen, "player").Logic;
+                var logic = run.Player.Logic;
                 run.Tap(PaytableX, BarY);
-                Assert.True(run.Until(() => State(run) == GameState.PayTable));
+                Assert.True(run.Until(() => run.State == GameState.PayTable));
 
                 run.Tap(MoreInfoX, BarY);
                 var rules = GameRun.Field<MenuLabel>(run.Screen, "rulesText");
@@ -68,7 +65,7 @@ namespace VALLALIN.Tests
                 Assert.Contains("bet is " + logic.MinEinsatz + ".", rules.Text);
 
                 run.Back();
-                Assert.Equal(GameState.Normal, State(run));
+                Assert.Equal(GameState.Normal, run.State);
                 Assert.False(rules.Visible);
             }
         }

@@ -14,23 +14,16 @@ namespace VALLALIN.Tests
         static GameRun Play(Action<PlayerAccount> account = null)
         {
             var run = new GameRun(account);
-            run.Tap(400, 235);
-            Assert.True(run.Until(() => !run.Menu.Visible));
+            run.Play();
             return run;
         }
-
-        static Player PlayerOf(GameRun run) { return GameRun.Field<Player>(run.Screen, "player"); }
-
-        static Slotmachine ReelsOf(GameRun run) { return GameRun.Field<Slotmachine>(run.Screen, "slotmachine"); }
-
-        static GameState StateOf(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
 
         [Fact]
         public void ASpinTakesTheStakeAndGoesIntoTheDailyHighscore()
         {
             using (var run = Play())
             {
-                var player = PlayerOf(run);
+                var player = run.Player;
                 int credits = player.Logic.PunkteKonto;
                 int bet = player.Logic.Einsatz;
 
@@ -38,9 +31,9 @@ namespace VALLALIN.Tests
                 run.Tap(StartX, BarY);
                 Assert.Equal(credits - bet, player.Logic.PunkteKonto);
                 Assert.Equal(credits - bet, PlayerAccount.Instance.Punktekonto);
-                Assert.Equal(GameState.GameStarted, StateOf(run));
+                Assert.Equal(GameState.GameStarted, run.State);
 
-                Assert.True(run.Until(() => StateOf(run) == GameState.Normal));
+                Assert.True(run.Until(() => run.State == GameState.Normal));
                 Assert.Equal(credits - bet, PlayerAccount.Instance.Highscore);
                 var saved = new HighscoreItems();
                 saved.LoadFromIsolatedStorage("zennefen_vallalin_highscore");
@@ -53,19 +46,19 @@ namespace VALLALIN.Tests
         {
             using (var run = Play())
             {
-                var player = PlayerOf(run);
+                var player = run.Player;
                 int credits = player.Logic.PunkteKonto;
                 int bet = player.Logic.Einsatz;
 
                 GameRun.NextSpin((m, lines) => GameRun.Plain(m) && lines.WinCount > 0 && lines.WinCount <= 2 && lines.WinType == -1, bet);
                 run.Tap(StartX, BarY);
-                Assert.True(run.Until(() => StateOf(run) == GameState.Choose));
-                int win = ReelsOf(run).PayLines.TotalWin;
+                Assert.True(run.Until(() => run.State == GameState.Choose));
+                int win = run.Reels.PayLines.TotalWin;
                 Assert.True(win > 0);
                 Assert.Equal(win, player.Logic.PunkteGewinn);
 
                 run.Tap(CollectX, BarY);
-                Assert.True(run.Until(() => StateOf(run) == GameState.Normal));
+                Assert.True(run.Until(() => run.State == GameState.Normal));
                 Assert.Equal(0, player.Logic.PunkteGewinn);
                 Assert.Equal(credits - bet + win, player.Logic.PunkteKonto);
             }
@@ -76,13 +69,13 @@ namespace VALLALIN.Tests
         {
             using (var run = Play(account => account.Punktekonto = 5))
             {
-                var player = PlayerOf(run);
+                var player = run.Player;
                 run.Tap(StartX, BarY);
                 run.Frames(5);
 
-                Assert.Equal(SlotMachineState.Ready, ReelsOf(run).SlotState);
+                Assert.Equal(SlotMachineState.Ready, run.Reels.SlotState);
                 Assert.Equal(5, player.Logic.PunkteKonto);
-                Assert.Equal(GameState.InsufficientFunds, StateOf(run));
+                Assert.Equal(GameState.InsufficientFunds, run.State);
             }
         }
 
@@ -91,7 +84,7 @@ namespace VALLALIN.Tests
         {
             using (var run = Play())
             {
-                var player = PlayerOf(run);
+                var player = run.Player;
                 for (int i = 0; i < 10; i++)
                     run.Tap(BetIncX, BarY);
                 Assert.Equal(200, player.Logic.Einsatz);
@@ -108,8 +101,8 @@ namespace VALLALIN.Tests
         {
             using (var run = Play())
             {
-                var player = PlayerOf(run);
-                var reels = ReelsOf(run);
+                var player = run.Player;
+                var reels = run.Reels;
                 GameRun.NextSpin((m, lines) => GameRun.Plain(m) && lines.WinCount > 0 && lines.WinCount <= 2 && lines.WinType == -1, player.Logic.Einsatz);
 
                 run.Tap(AutostartX, BarY);
@@ -123,7 +116,7 @@ namespace VALLALIN.Tests
                     if (reels.SlotState == SlotMachineState.Spinning && last != SlotMachineState.Spinning)
                         spins++;
                     last = reels.SlotState;
-                    chose |= StateOf(run) == GameState.Choose;
+                    chose |= run.State == GameState.Choose;
                     return spins == 2;
                 }, 600);
 

@@ -20,8 +20,7 @@ namespace VALLALIN.Tests
         {
             var run = new GameRun(account => account.Punktekonto = 5);
             PlayerAccount.Instance.WaitInterval = wait;
-            run.Tap(400, 235);
-            Assert.True(run.Until(() => !run.Menu.Visible));
+            run.Play();
             run.Tap(StartX, BarY);
             Assert.True(run.Until(() => Store(run).IsActive));
             return run;
@@ -29,20 +28,18 @@ namespace VALLALIN.Tests
 
         static StoreDialog Store(GameRun run) { return GameRun.Field<StoreDialog>(run.Screen, "storeDialog"); }
 
-        static GameState State(GameRun run) { return GameRun.Field<GameState>(run.Screen, "state"); }
-
-        static int Credits(GameRun run) { return GameRun.Field<Player>(run.Screen, "player").Logic.PunkteKonto; }
+        static int Credits(GameRun run) { return run.Player.Logic.PunkteKonto; }
 
         [Fact]
         public void WithoutCreditsTheWaitStartsAndItsEndAddsTheRefillOnce()
         {
             using (var run = Broke(TimeSpan.FromSeconds(3)))
             {
-                Assert.Equal(GameState.InsufficientFunds, State(run));
+                Assert.Equal(GameState.InsufficientFunds, run.State);
                 Assert.True(PlayerAccount.Instance.NeedWait);
                 Assert.Matches("^00:0[0-3]$", GameRun.Field<SpriteFontText>(Store(run), "txtTime").Text);
 
-                Assert.True(run.Until(() => State(run) == GameState.Normal, 300));
+                Assert.True(run.Until(() => run.State == GameState.Normal, 300));
                 run.Frames(60);
                 Assert.Equal(5 + PlayerAccount.Instance.RefillValue, Credits(run));
                 Assert.Equal(5 + PlayerAccount.Instance.RefillValue, PlayerAccount.Instance.Punktekonto);
@@ -59,7 +56,7 @@ namespace VALLALIN.Tests
                 run.Tap(BuyX, BuyY);
                 run.Frames(10);
                 Assert.Equal(5, Credits(run));
-                Assert.Equal(GameState.InsufficientFunds, State(run));
+                Assert.Equal(GameState.InsufficientFunds, run.State);
 
                 BillingService.Connect().ReportPurchase(ProductIdents.Credits_Pack, "order-" + Guid.NewGuid());
                 BillingService.Connect().ReportPurchase(ProductIdents.Credits_Pack, "order-1");
@@ -68,7 +65,7 @@ namespace VALLALIN.Tests
 
                 Assert.Equal(5 + 2 * StoreManager.CreditsPackSize, PlayerAccount.Instance.Punktekonto);
                 Assert.Equal(5 + 2 * StoreManager.CreditsPackSize, Credits(run));
-                Assert.Equal(GameState.Normal, State(run));
+                Assert.Equal(GameState.Normal, run.State);
                 Assert.False(PlayerAccount.Instance.NeedWait);
             }
         }
