@@ -229,6 +229,10 @@ namespace VALLALIN
 
         protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
+            // Android pauses the game before it ends; the desktop does not, so an active game is
+            // deactivated once here and the account is saved.
+            if (IsActive)
+                OnDeactivated(sender, args);
             base.OnExiting(sender, args);            
         }
 

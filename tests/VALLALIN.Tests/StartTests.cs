@@ -90,6 +90,26 @@ namespace VALLALIN.Tests
                 Assert.Equal(777, PlayerAccount.Instance.Punktekonto);
             }
         }
+
+        [Fact]
+        public void QuittingThroughBackOnTheMenuSavesTheAccount()
+        {
+            using (var run = new GameRun())
+            {
+                run.Play();
+                run.Tap(530, 446);
+                Assert.Equal(60, run.Player.Logic.Einsatz);
+                run.Back();
+                Assert.True(run.Until(() => run.Menu.IsActive));
+
+                run.Host.Back();
+                run.Frames(1);
+
+                PlayerAccount.ReleaseInstance();
+                PlayerAccount.Instance.LoadFromIsolatedStorage();
+                Assert.Equal(60, PlayerAccount.Instance.Einsatz);
+            }
+        }
     }
 
     static class GameExtensions
