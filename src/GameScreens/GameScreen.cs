@@ -450,6 +450,7 @@ namespace VALLALIN.GameScreens
             PlayerAccount.Instance.Net_UpdateHighscore();
             PlayerAccount.Instance.HighscoreOffline.SaveToIsolatedStorage("zennefen_vallalin_highscore");
 
+            player.ActionUpdateEinsatz();
             EnterNormal();
         }
 

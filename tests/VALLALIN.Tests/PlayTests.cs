@@ -80,6 +80,24 @@ namespace VALLALIN.Tests
         }
 
         [Fact]
+        public void ALosingRoundLowersTheBetToWhatTheCreditsCover()
+        {
+            using (var run = Play(account => account.Punktekonto = 50))
+            {
+                var player = run.Player;
+                GameRun.NextSpin((m, lines) => GameRun.Plain(m) && lines.WinCount == 0, 40);
+                run.Tap(StartX, BarY);
+                Assert.True(run.Until(() => run.State == GameState.Normal));
+                Assert.Equal(10, player.Logic.PunkteKonto);
+                Assert.Equal(10, player.Logic.Einsatz);
+
+                run.Tap(StartX, BarY);
+                Assert.Equal(GameState.GameStarted, run.State);
+                Assert.Equal(0, player.Logic.PunkteKonto);
+            }
+        }
+
+        [Fact]
         public void TheBetStaysWithinItsSteps()
         {
             using (var run = Play())
