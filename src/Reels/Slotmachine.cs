@@ -369,9 +369,10 @@ namespace VALLALIN.Reels
                             mysteryRevealsAnimation.Symbol = stopValues.ApplyMystery();
 
                             // Wins were computed in Start before the spin. They must be computed
-                            // again after mystery symbols are replaced. In the wild feature, and
-                            // during free spins, the wild-row branches below compute them instead.
-                            if (!stopValues.WildFeature && !feature)
+                            // again after mystery symbols are replaced. During free spins, and when
+                            // the wild row applies outside them, the wild-row branches below
+                            // compute them instead.
+                            if (!feature && (!stopValues.WildFeature || stopValues.ScatterCount >= 2))
                             {
                                 payLines.CalculateWinning(stopValues, false);
                             }
