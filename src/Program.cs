@@ -35,6 +35,7 @@ namespace VALLALIN
         private const string Sdl = "libSDL2-2.0.so.0";
         private const int ControllerType = 1;
         private const int BackButton = 4;
+        private const uint LeftButton = 1;
 
         [DllImport(Sdl)]
         private static extern int SDL_JoystickAttachVirtual(int type, int axes, int buttons, int hats);
@@ -44,6 +45,8 @@ namespace VALLALIN
         private static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(Sdl)]
         private static extern void SDL_JoystickUpdate();
+        [DllImport(Sdl)]
+        private static extern uint SDL_GetMouseState(out int x, out int y);
 
         private static readonly MethodInfo addTouchEvent = typeof(TouchPanel).GetMethod("AddEvent",
             BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
@@ -81,18 +84,21 @@ namespace VALLALIN
             }
             backRequested = false;
 
-            MouseState mouse = Mouse.GetState();
-            Vector2 position = new Vector2(mouse.X, mouse.Y);
-            if (mouse.LeftButton == ButtonState.Pressed && !mouseDown)
+            // SDL's window mouse state follows the pointer while the button is held, where
+            // Mouse.GetState() may keep the position where it went down.
+            int x, y;
+            bool pressed = (SDL_GetMouseState(out x, out y) & LeftButton) != 0;
+            Vector2 position = new Vector2(x, y);
+            if (pressed && !mouseDown)
             {
                 touchId++;
                 Touch(TouchLocationState.Pressed, position);
             }
-            else if (mouse.LeftButton == ButtonState.Pressed && position != mousePosition)
+            else if (pressed && position != mousePosition)
                 Touch(TouchLocationState.Moved, position);
-            else if (mouse.LeftButton == ButtonState.Released && mouseDown)
+            else if (!pressed && mouseDown)
                 Touch(TouchLocationState.Released, position);
-            mouseDown = mouse.LeftButton == ButtonState.Pressed;
+            mouseDown = pressed;
             mousePosition = position;
 
             base.Update(gameTime);
