@@ -1,7 +1,6 @@
 // Stand-in for the game's online casino server: the protocol and the state. It answers
-// gamingapi.php and jackpotapi.php as the client in src/Core/Net/CasinoClient.cs expects
-// (see /work/shared/notes/server.md §1). Anything else gets "-1". The state is in memory only
-// and guarded by one lock.
+// gamingapi.php and jackpotapi.php with what src/Core/Net/CasinoClient.cs sends. Anything else
+// gets "-1". The state is in memory only and guarded by one lock.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
