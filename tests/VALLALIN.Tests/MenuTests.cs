@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using VALLALIN.Core.Logic;
 using VALLALIN.Core.Serialization;
 using VALLALIN.UI.Menu.Pages;
@@ -51,6 +53,43 @@ namespace VALLALIN.Tests
                 Assert.False(data.AsBoolean("sound"));
                 Assert.False(data.AsBoolean("music"));
                 Assert.False(data.AsBoolean("senddata"));
+            }
+        }
+
+        [Fact]
+        public void MusicSwitchedOffPausesAllMusicAndStopCallsStillStopWhatPlays()
+        {
+            using (var run = new GameRun(account => GameSettings.SoundOn = GameSettings.MusicOn = true))
+            {
+                var sound = run.Manager.SoundManager;
+                var effects = GameRun.Field<Dictionary<string, SoundEffectInstance>>(sound, "soundBank");
+                var music = GameRun.Field<Dictionary<string, SoundEffectInstance>>(sound, "musicBank");
+                Navigate(run, ArrowLeftX);
+                sound.PlaySound("click", true);
+                sound.PlayMusic("reelrun", true);
+                sound.PlayMusic("Teaser", true);
+                SoundEffectInstance click = effects["click"], reelrun = music["reelrun"], teaser = music["Teaser"];
+
+                run.Tap(SoundX, ButtonRowY);
+                run.Tap(MusicX, ButtonRowY);
+                Assert.Equal(SoundState.Paused, reelrun.State);
+                Assert.Equal(SoundState.Paused, teaser.State);
+                sound.StopSound("click");
+                sound.StopMusic("reelrun");
+                Assert.Equal(SoundState.Stopped, click.State);
+                Assert.Equal(SoundState.Stopped, reelrun.State);
+
+                run.Tap(MusicX, ButtonRowY);
+                Assert.Equal(SoundState.Playing, teaser.State);
+                Assert.False(music.ContainsKey("reelrun"));
+
+                // A banked instance made the loop and then stopped leaves no loop behind.
+                sound.PlayMusic("feature_loop", false);
+                sound.PlayMusicLoop("feature_loop");
+                sound.StopMusic("feature_loop");
+                run.Frames(1);
+                sound.PauseMusicLoop();
+                sound.ResumeMusicLoop();
             }
         }
 

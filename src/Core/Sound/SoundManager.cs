@@ -15,7 +15,7 @@ namespace VALLALIN.Core.Sound
     /// <summary>
     /// Keeps sound effects, music instances and MediaPlayer songs keyed by name. Every play call
     /// does nothing while its switch is off (SoundOn for effects, MusicOn for music and songs), and
-    /// most stop, pause and resume calls are gated the same way.
+    /// the pause and resume calls and StopSong are gated the same way.
     /// </summary>
     internal class SoundManager : ISoundManager
     {
@@ -115,6 +115,11 @@ namespace VALLALIN.Core.Sound
                     MediaPlayer.Pause();
                 if (activeLoop != null)
                     activeLoop.Pause();
+                foreach (SoundEffectInstance instance in musicBank.Values)
+                {
+                    if (instance.State == SoundState.Playing)
+                        instance.Pause();
+                }
             }
             catch
             {
@@ -126,9 +131,19 @@ namespace VALLALIN.Core.Sound
             try
             {
                 if (activeSong != null)
-                    MediaPlayer.Play(activeSong);
+                {
+                    if (MediaPlayer.State == MediaState.Paused)
+                        MediaPlayer.Resume();
+                    else
+                        MediaPlayer.Play(activeSong);
+                }
                 if (activeLoop != null)
                     activeLoop.Resume();
+                foreach (SoundEffectInstance instance in musicBank.Values)
+                {
+                    if (instance.State == SoundState.Paused)
+                        instance.Resume();
+                }
             }
             catch
             {
@@ -165,8 +180,9 @@ namespace VALLALIN.Core.Sound
             songBank = new Dictionary<string, Song>();
 
             // Global settings applied once here; later writes to SoundVolume or MusicVolume do not
-            // reach them, only new per-instance volumes.
-            SoundEffect.MasterVolume = SoundVolume;
+            // reach them, only new per-instance volumes. The effect master stays at full volume,
+            // because every instance volume already carries SoundVolume or MusicVolume.
+            SoundEffect.MasterVolume = 1.0f;
             MediaPlayer.Volume = MusicVolume;
         }
 
@@ -220,6 +236,8 @@ namespace VALLALIN.Core.Sound
                         cache.RemoveAt(i);
                         sound = null;
                     }
+                    else
+                        sound.Dispose();
                 }
             }
 
@@ -328,21 +346,29 @@ namespace VALLALIN.Core.Sound
 
         public void RemoveSound(string name)
         {
+            SoundEffectInstance instance;
             StopSound(name);
             soundEffects.Remove(name);
+            if (soundBank.TryGetValue(name, out instance))
+                instance.Dispose();
             soundBank.Remove(name);
         }
 
         public void RemoveMusic(string name)
         {
+            SoundEffectInstance instance;
             StopMusic(name);
             music.Remove(name);
+            if (musicBank.TryGetValue(name, out instance))
+                instance.Dispose();
             musicBank.Remove(name);
         }
 
         public void RemoveSong(string name)
         {
-            StopSong();
+            Song song;
+            if (songBank.TryGetValue(name, out song) && song == activeSong)
+                StopSong();
             songBank.Remove(name);
         }
 
@@ -486,14 +512,12 @@ namespace VALLALIN.Core.Sound
         public void StopSound(string name)
         {
             SoundEffectInstance instance;
-            // Gated on SoundOn: while sound is off, a playing instance is not stopped here.
-            if (SoundOn)
+            // Not gated on SoundOn: a loop still playing after sound was switched off stops here
+            // as well.
+            if (soundBank.TryGetValue(name, out instance))
             {
-                if (soundBank.TryGetValue(name, out instance))
-                {
-                    if (instance.State == SoundState.Playing)
-                        instance.Stop();
-                }
+                if (instance.State == SoundState.Playing)
+                    instance.Stop();
             }
         }
 
@@ -648,13 +672,15 @@ namespace VALLALIN.Core.Sound
 
         public void StopMusicLoop()
         {
-            if (MusicOn)
+            // Also while music is off, when the loop is paused. A loop outside musicBank has no
+            // other owner, so it is disposed here.
+            if (activeLoop != null)
             {
-                if (activeLoop != null)
-                    activeLoop.Stop();
+                activeLoop.Stop();
+                if (!musicBank.ContainsValue(activeLoop))
+                    activeLoop.Dispose();
             }
 
-            // Cleared even when music is off; in that case the instance is not stopped here.
             activeLoop = null;
         }
 
@@ -717,15 +743,15 @@ namespace VALLALIN.Core.Sound
         public void StopMusic(string name)
         {
             SoundEffectInstance instance;
-            if (MusicOn)
+            // Not gated on MusicOn, so music paused by switching it off stays stopped.
+            if (musicBank.TryGetValue(name, out instance))
             {
-                if (musicBank.TryGetValue(name, out instance))
-                {
-                    // Also stops paused instances, which makes them eligible for cleanup in
-                    // UpdateSoundObjects.
-                    if (instance.State != SoundState.Stopped)
-                        instance.Stop();
-                }
+                // Also stops paused instances, which makes them eligible for cleanup in
+                // UpdateSoundObjects; a stopped active loop is no longer tracked.
+                if (instance.State != SoundState.Stopped)
+                    instance.Stop();
+                if (instance == activeLoop)
+                    activeLoop = null;
             }
         }
 
