@@ -63,6 +63,12 @@ namespace VALLALIN.Tests
                 Assert.Equal(credits + prize - prize / 2, Credits(run));
                 Assert.False(game.GameOver);
 
+                // The prize shown after the half is what the next right guess pays.
+                int shown = game.Gewinn;
+                Guess(run, game, true);
+                Assert.Equal(shown, game.Punkte);
+                Assert.Equal(shown, Meter(run));
+
                 Guess(run, game, false);
                 Assert.True(game.GameOver);
                 Assert.Equal(0, Meter(run));
@@ -104,6 +110,22 @@ namespace VALLALIN.Tests
                     Assert.True(seen.Add(card.Value + " " + card.Symbol));
                 Assert.Equal(52, seen.Count);
             }
+        }
+
+        [Fact]
+        public void ANewDeckLeavesCardsInTheirPlaceAsOftenAsAFairShuffle()
+        {
+            // A fair shuffle leaves one card of 52 where it was dealt on average; a biased one
+            // about half as many.
+            int stayed = 0;
+            for (int deck = 0; deck < 2000; deck++)
+            {
+                List<Card> cards = new CardFactory().GetCards();
+                for (int i = 0; i < cards.Count; i++)
+                    if (((int)cards[i].Symbol - 1) * 13 + (int)cards[i].Value - 1 == i)
+                        stayed++;
+            }
+            Assert.InRange(stayed, 1600, 2400);
         }
     }
 }

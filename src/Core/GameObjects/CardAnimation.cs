@@ -382,8 +382,8 @@ namespace VALLALIN.Core.GameObjects
                 this.manager.Game.GraphicsDevice.SetRenderTarget(this.textureCard);            
                 try
                 {
-                    // A new SpriteBatch is created on every call and is not disposed here.
-                    SpriteBatch _spriteBatch = new SpriteBatch(this.manager.Game.GraphicsDevice);
+                    // A new SpriteBatch is created on every call and disposed when this block ends.
+                    using SpriteBatch _spriteBatch = new SpriteBatch(this.manager.Game.GraphicsDevice);
                     this.manager.Game.GraphicsDevice.Clear(Color.Transparent);
 
                     _spriteBatch.Begin();

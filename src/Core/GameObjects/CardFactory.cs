@@ -21,15 +21,12 @@ namespace VALLALIN.Core.GameObjects
 
         public void Shuffle()
         {
-            // Each position is swapped with a random index other than itself. The upper bound 52
-            // is fixed, so this relies on GenerateDeck always producing exactly 52 cards.
+            // Each position is swapped with a random index from itself to the end, so every order
+            // of the deck is equally likely. The upper bound 52 is fixed, so this relies on
+            // GenerateDeck always producing exactly 52 cards.
             for (int i = 0; i < items.Count; i++)
             {
-                int x = CasinoRNG.GetNumberRange(0, 52);
-                while (x == i)
-                {
-                    x = CasinoRNG.GetNumberRange(0, 52);
-                }
+                int x = CasinoRNG.GetNumberRange(i, 52);
 
                 Card c1 = items[i];
                 Card c2 = items[x];

@@ -523,7 +523,7 @@ namespace VALLALIN.Core.GameObjects
 
          /// <summary>
          /// CollectHalf löst halber Einsatz ausgeben aus. Für diesen Fall
-         /// wird der Einsatz und der Gewinn einfach halbiert.
+         /// wird der Einsatz halbiert und der Gewinn die nächste Stufe darüber.
          /// Ob Spiel möglich ist, wird VORHER geprüft. Aber evtl. wird sicherheitshalber
          /// trotzdem nochmla auf <i>punkte</i> 10 geprüft.
          /// </summary>
@@ -532,13 +532,17 @@ namespace VALLALIN.Core.GameObjects
          {
              collect = 0;
 
-             // For a stake of 50 the new stake is 25 and the prize 50; collect and punkte hold the
-             // remaining stake, so the caller works out the amount paid out.
+             // For a stake of 50 the new stake is 25 and the prize 30, the next rung as at the
+             // start; collect and punkte hold the remaining stake, so the caller works out the
+             // amount paid out.
              if (risikoEinsatz > 10)
              {
                  /// neuen Einsatz holen und neuen Gewinn anheben
                  risikoEinsatz = Math.Max(risikoEinsatz / 2, 10);
-                 risikoGewinn = Math.Min(risikoEinsatz * 2, risikoMaxGewinn);
+                 risikoGewinn = SetWinValue(risikoEinsatz);
+                 // The prize moved down the ladder, so the total of steps grows with it.
+                 gamecount = winValues.Length + game - winIndex;
+                 UpdateStatusText();
 
                  collect = risikoEinsatz;
                  // hier wird direkt das Ergebnis angezeigt
