@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using VALLALIN.Core.Interfaces;
+using VALLALIN.Core.SpriteBatchExt;
 using VALLALIN.Core.Widgets;
 using Xunit;
 
@@ -83,6 +84,7 @@ namespace VALLALIN.Tests
             Assert.Equal(WidgetState.TransitionOff, widget.State);
             widget.Update(GameHost.Frame(100));
             Assert.False(widget.Visible);
+            Assert.Equal(Color.Transparent, widget.Color);
             Assert.Equal(new[] { "in", "out" }, widget.Calls);
 
             widget.FadeInTransition(TimeSpan.Zero);
@@ -94,6 +96,58 @@ namespace VALLALIN.Tests
             widget.FadeInTransition(TimeSpan.FromMilliseconds(100));
             manager.Update(GameHost.Frame(200));
             Assert.Equal(WidgetState.TransitionOn, widget.State);
+        }
+
+        [Fact]
+        public void EveryExitCompletesOnceAndAFadeInStartedOnTheWayOutRuns()
+        {
+            var manager = host.NewManager();
+            var hidden = new Probe(manager, null) { Visible = false };
+            var instant = new Probe(manager, null);
+            var kept = new Probe(manager, null);
+            int exits = 0;
+            kept.OnExitWidget += (s, e) => exits++;
+
+            hidden.ExitWidget(true, true, TimeSpan.FromMilliseconds(100));
+            instant.ExitWidget(true, true, TimeSpan.Zero);
+            kept.ExitWidget(false, false, TimeSpan.Zero);
+            foreach (var widget in new[] { hidden, instant, kept })
+            {
+                widget.Update(GameHost.Frame(50));
+                widget.Update(GameHost.Frame(50));
+            }
+            Assert.Equal(new[] { "out", "unload" }, hidden.Calls);
+            Assert.Equal(new[] { "out", "unload" }, instant.Calls);
+            Assert.Equal(new[] { "out" }, kept.Calls);
+            Assert.Equal(1, exits);
+
+            var back = new Probe(manager, null);
+            back.AfterOutTransition += (s, e) => { if (back.Calls.Count == 1) back.FadeInTransition(TimeSpan.FromMilliseconds(100)); };
+            back.FadeOutTransition(TimeSpan.FromMilliseconds(100));
+            back.Update(GameHost.Frame(100));
+            back.Update(GameHost.Frame(100));
+            Assert.True(back.IsActive);
+            Assert.Equal(new[] { "out", "in" }, back.Calls);
+        }
+
+        [Fact]
+        public void TouchPointsOfALetterboxedScreenMapToTheVirtualScreen()
+        {
+            // 400x200 fits the 800x480 device as an 800x400 box 40 pixels down, at scale 2.
+            var device = host.Game.GraphicsDevice;
+            SpriteBatchExtension.Init(device, 400, 200);
+            SpriteBatchExtension.ResetViewPort();
+            try
+            {
+                Assert.Equal(Vector2.Zero, SpriteBatchExtension.Transform(new Vector2(0, 40)));
+                Assert.Equal(new Vector2(400, 200), SpriteBatchExtension.Transform(new Vector2(800, 440)));
+            }
+            finally
+            {
+                SpriteBatchExtension.FullViewport();
+                SpriteBatchExtension.Init(device, 800, 480);
+                SpriteBatchExtension.ResetViewPort();
+            }
         }
 
         [Fact]

@@ -217,11 +217,12 @@ namespace VALLALIN.Core.SpriteBatchExt
         public static Vector2 Transform(Vector2 v)
         {
             // Reads the device viewport at call time, so the result depends on which viewport,
-            // scaled or full, is active.
-            Vector2 v2 = Vector2.Transform(v, Matrix.Invert(ScaleMatrix));
+            // scaled or full, is active. The offset is in device pixels, so it is taken off
+            // before the scale is undone.
+            Vector2 v2 = v;
             v2.X = v2.X - _device.Viewport.X;
             v2.Y = v2.Y - _device.Viewport.Y;
-            return v2;
+            return Vector2.Transform(v2, Matrix.Invert(ScaleMatrix));
         }
 
         //ratio of the width/(whatever our virtual screen was supposed to be)

@@ -196,10 +196,10 @@ namespace VALLALIN.Core.Widgets
         {
             this.exitFlag = true;
             this.removeOnExit = remove;
-            this.exitFade = fadeOut;
-            // If the widget is already hidden, FadeOutTransition does nothing. Because exitFade is
-            // true, neither exit branch in Update then runs, and the exit never completes.
-            if (fadeOut)
+            // A hidden widget or a zero fade time starts no timed fade-out, so such an exit is
+            // carried out as one without a fade.
+            this.exitFade = fadeOut && this.Visible && fadeTime > TimeSpan.Zero;
+            if (this.exitFade)
             {
                 this.FadeOutTransition(fadeTime);
             }
@@ -247,9 +247,13 @@ namespace VALLALIN.Core.Widgets
                 if (this.transitionDirection < 0)
                 {
                     this.state = WidgetState.Hidden;
+                    // The flag is cleared before the handlers run, so a handler that starts a
+                    // new fade-in keeps its flag.
+                    this.transitionFlag = false;
                     this.DoAfterOutTransition();
                     if (this.exitFlag == true)
                     {
+                        this.exitFlag = false;
                         // Order on exit: done hook, then the exit event, then removal from the
                         // manager, then content unload. Handlers run while the widget is still
                         // registered.
@@ -261,9 +265,6 @@ namespace VALLALIN.Core.Widgets
                             this.UnLoadContent();
                         }
                     }
-                    // The flag is cleared only after the exit handlers run, so a handler that
-                    // starts a new fade-in gets its flag overwritten here.
-                    this.transitionFlag = false;
                 }
                 else if (this.transitionDirection > 0)
                 {
@@ -275,6 +276,7 @@ namespace VALLALIN.Core.Widgets
             }
             else if (this.exitFlag && !this.exitFade)
             {
+                this.exitFlag = false;
                 this.DoAfterOutTransition();
                 this.DoDoneWidget();
                 this.DoExitWidget();
@@ -304,9 +306,8 @@ namespace VALLALIN.Core.Widgets
             transitionPosition += amount * direction;
             if ((direction < 0 && transitionPosition <= 0) || (direction > 0 && transitionPosition >= 1))
             {
-                // The min and max arguments are reversed here, so this call does not bound the
-                // overshoot to 0..1. Values slightly past an end can remain.
-                transitionPosition = MathHelper.Clamp(transitionPosition, 1, -1);
+                // Bounds the overshoot of the last step to 0..1.
+                transitionPosition = MathHelper.Clamp(transitionPosition, 0, 1);
                 return false;
             }
             return true;
