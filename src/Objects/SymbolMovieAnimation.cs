@@ -18,6 +18,7 @@ namespace VALLALIN.Objects
         public SpriteSheet sheet;
         public int StartIndex;
         public float Rotation;
+        public Color Color = Color.White;
 
         public SymbolMovieAnimation(string name, int frameCount, int framesPerSecond)
             : base(frameCount)
@@ -58,7 +59,7 @@ namespace VALLALIN.Objects
                 spriteBatch.Begin();
             try
             {
-                spriteBatch.Draw(sheet.Texture, drawPosition + origin, source, Color.White, Rotation, origin, Scale, SpriteEffects.None, 0);
+                spriteBatch.Draw(sheet.Texture, drawPosition + origin, source, Color, Rotation, origin, Scale, SpriteEffects.None, 0);
             }
             finally
             {

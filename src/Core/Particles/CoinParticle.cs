@@ -147,6 +147,7 @@ namespace VALLALIN.Core.Particles
 		{
 			if (enabled)
 			{
+				animation.Color = color * fade * opacity;
 				animation.Draw(batch, position, false);
 			}
 		}
