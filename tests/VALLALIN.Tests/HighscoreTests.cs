@@ -32,6 +32,12 @@ namespace VALLALIN.Tests
             list.AddUnique("me", "New", DateTime.Today.AddDays(-1), 100);
             Assert.Equal(2, list.Count);
             Assert.Equal(500, list[0].Credits);
+
+            // An improved score moves up past the lower ones.
+            list.AddUnique("you", "You", DateTime.Today, 400);
+            list.AddUnique("me", "New", DateTime.Today.AddDays(-1), 450);
+            list.AddUnique("him", "Him", DateTime.Today, 420);
+            Assert.Equal(new[] { 500, 450, 420, 400 }, list.ConvertAll(i => i.Credits));
         }
 
         [Fact]
@@ -48,6 +54,10 @@ namespace VALLALIN.Tests
             Assert.Equal(new[] { "Bert", "Anna" }, loaded.ConvertAll(i => i.Name));
             Assert.Equal(new DateTime(2026, 5, 2), loaded[0].Date);
             Assert.Equal(300, loaded[1].Credits);
+
+            // A save that fails keeps the list.
+            loaded.SaveToIsolatedStorage("missing/test_highscore");
+            Assert.Equal(2, loaded.Count);
         }
     }
 }

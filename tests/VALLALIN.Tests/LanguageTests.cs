@@ -56,6 +56,8 @@ namespace VALLALIN.Tests
             Assert.Equal("14,000", MultiLanguageSupport.FormatNumber(14000, FontOf("0123456789.,"), "N0"));
             // A separator the font lacks becomes '.'.
             Assert.Equal("14.000", MultiLanguageSupport.FormatNumber(14000, FontOf("0123456789."), "N0"));
+            // Also with a font that lacks '.' itself.
+            Assert.Equal("14.000", MultiLanguageSupport.FormatNumber(14000, FontOf("0123456789"), "N0"));
 
             Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
             Assert.Equal("1.234.567", MultiLanguageSupport.FormatNumber(1234567, FontOf("0123456789.,"), "N0"));

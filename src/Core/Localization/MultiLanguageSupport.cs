@@ -256,8 +256,7 @@ namespace VALLALIN.Core.Localization
                     formattedNumber = formattedNumber.Remove(i, 1);
                     formattedNumber = formattedNumber.Insert(i, ".");
                 }
-                else
-                    i++;
+                i++;
             }
             return formattedNumber;
         }

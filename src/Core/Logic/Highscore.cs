@@ -77,6 +77,7 @@ namespace VALLALIN.Core.Logic
                         if (credits > this[index].Credits)
                         {
                             this[index].Credits = credits;
+                            Sort(new HighscoreItemComparer());
                         }
 
                         return;                        
@@ -99,10 +100,7 @@ namespace VALLALIN.Core.Logic
                 }
                 container.SaveToFile(filename);
             }
-            catch
-            {
-                Clear();
-            }
+            catch { }
         }
 
         public void LoadFromIsolatedStorage(string filename)

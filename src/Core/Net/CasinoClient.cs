@@ -82,14 +82,13 @@ namespace VALLALIN.Core.Net
                     if (!Int32.TryParse(status, out result))
                         result = -1;
                     response.errorCode = result;
-                    state.callback(response);
                 }
             }
             catch 
             {
                 response.errorCode = -1;
-                state.callback(response);
             }
+            state.callback(response);
         }
 
         protected void ProcessQueryTimespanResponse(IAsyncResult r)

@@ -92,7 +92,8 @@ namespace VALLALIN.Core.Serialization
 
         public TimeSpan AsTimeSpan(string name)
         {
-            TimeSpan result = TimeSpan.Parse(AsString(name));
+            TimeSpan result;
+            TimeSpan.TryParse(AsString(name), out result);
             return result;
         }
 
