@@ -108,8 +108,9 @@ namespace VALLALIN.Objects
                 btnStart.Y = 155 + 4;
                 btnStart.BatchDraw = false;
 
-                // Handler is attached on every load; a dialog loaded again after an unload gets
-                // one more subscription each time.
+                // Handler is attached on every load, and detached first, so a dialog loaded again
+                // after an unload keeps one subscription.
+                btnStart.OnClick -= btnStart_OnClick;
                 btnStart.OnClick += btnStart_OnClick;
             
 				base.LoadContent (content);

@@ -287,7 +287,7 @@ namespace VALLALIN.Objects
                 if (ch == '1')
                     pp.X -= 5;
                 else if (i + 1 < s.Length && s[i + 1] == '1' && ch != '1')
-                    pp.X -= 5;
+                    pp.X -= 3;
             }
         }
     }

@@ -54,8 +54,7 @@ namespace VALLALIN.Objects
         public int Direction = 1;
 
         /// <summary>
-        /// Direction is stored before starting so Matrix knows which animation's final pose to keep
-        /// once both have stopped.
+        /// Direction is stored before starting so the OnFinished handler knows which path ended.
         /// </summary>
         public void Start(int dir)
         {
@@ -72,8 +71,8 @@ namespace VALLALIN.Objects
 
         /// <summary>
         /// The running animation wins; translate is checked first because it runs last in the
-        /// rotate path. When both are idle the last pose of the path chosen by Direction is
-        /// returned.
+        /// rotate path. When both are idle the translate's pose is returned, since both paths end
+        /// on it.
         /// </summary>
         public Microsoft.Xna.Framework.Matrix Matrix
         {
@@ -89,12 +88,7 @@ namespace VALLALIN.Objects
                     return aniRot.Matrix;
                 }
 
-                if (Direction == 1)
-                {
-                    return aniTrans.Matrix;
-                }
-
-                return aniRot.Matrix;
+                return aniTrans.Matrix;
             }
         }
 

@@ -21,7 +21,18 @@ namespace VALLALIN.Objects
     public  override void Draw(SpriteBatch spriteBatch)
     {
       if (this.animations.Enabled)
-        this.animations.DrawOverlay(spriteBatch);
+      {
+        // DrawOverlay opens no batch of its own, so the widget opens one as other widgets do.
+        spriteBatch.Begin();
+        try
+        {
+          this.animations.DrawOverlay(spriteBatch);
+        }
+        finally
+        {
+          spriteBatch.End();
+        }
+      }
     }
   }
 }

@@ -40,11 +40,12 @@ namespace VALLALIN.Objects
     }
 
     /// <summary>
-    /// InitAnimation runs before the animation starts, so subclasses see the Direction value of the
-    /// previous start, not the new dir.
+    /// Direction takes the new dir before InitAnimation runs, so subclasses see the direction of
+    /// this start.
     /// </summary>
     public void Start(System.TimeSpan duration, int dir)
     {
+      this.dir = dir;
       this.InitAnimation(this.widget);
       animation.Start(duration, dir);
       enabled = true;
@@ -91,7 +92,8 @@ namespace VALLALIN.Objects
     }
 
     /// <summary>
-    /// Slides between X = -134 and X = 10: at delta 0.5 moving right, -134 + 72 = -62.
+    /// Slides between X = -134 and X = 10: at delta 0.5 moving right, -134 + 72 = -62. Moving left,
+    /// delta runs from 1 to 0, so X runs from 10 to -134.
     /// </summary>
     protected override void UpdateAnimation(float delta, Widget2 widget)
     {
@@ -101,7 +103,7 @@ namespace VALLALIN.Objects
       if (this.Direction > 0)
         posX = (int)System.Math.Round(-134 + (144 * delta));
       else
-        posX = (int)System.Math.Round(144 - (144 * delta));
+        posX = (int)System.Math.Round(10 - (144 * (1 - delta)));
 
       widget.TopLeft = new Vector2(posX, widget.Position.Y);
     }

@@ -272,7 +272,7 @@ namespace VALLALIN.Objects
           matrix = Matrix.CreateScale(new Vector3(1.0f, -1.0f, 1.0f)) *
              Matrix.CreateScale(0.5178F) *
              Matrix.CreateRotationY(MathHelper.ToRadians(- (rot))) *
-             Matrix.CreateTranslation(0, -_yOffset, -_scale - _scaleOffset);
+             Matrix.CreateTranslation(0, -_yOffset, -_scale - yp);
 
           if (!midRotate.Enabled)
           {
@@ -321,13 +321,13 @@ namespace VALLALIN.Objects
     }
 
     /// <summary>
-    /// The final matrix keeps the extra 20 depth, unlike state 2, so the last frame jumps back 20.
+    /// The final matrix is the pose of state 2, where the closing translate starts.
     /// </summary>
     protected override void DoFinished(ref Matrix m)
     {
       m = Matrix.CreateScale(new Vector3(1.0f, -1.0f, 1.0f)) *
          Matrix.CreateScale(0.5178F) *
-         Matrix.CreateTranslation(0, -_yOffset, -_scale - _scaleOffset);
+         Matrix.CreateTranslation(0, -_yOffset, -_scale);
     }
   }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using VALLALIN.Core.Particles;
 using VALLALIN.GameScreens;
 using VALLALIN.Logic;
 using VALLALIN.Objects;
@@ -50,7 +54,35 @@ namespace VALLALIN.Tests
                 Assert.False(reels.Feature);
                 Assert.Equal(credits + total, player.Logic.PunkteKonto);
                 Assert.Equal(0, player.Logic.Freispiele);
+
+                // The next feature loads the start dialog again; one press of its button starts
+                // the touch stars once.
+                GameRun.NextSpin((m, lines) => m.ScatterCount >= 2 && !m.HasMystery(false) && !m.WildFeature, player.Logic.Einsatz);
+                run.Tap(StartX, BarY);
+                Assert.True(run.Until(() => run.State == GameState.FeatureStartWait, 600));
+                run.Tap(DialogButtonX, DialogButtonY);
+                var stars = GameRun.Field<ParticleStarSystem>(GameRun.Field<object>(run.Screen, "particles"), "stars");
+                Assert.Equal(12, GameRun.Field<List<ParticleStar>>(stars, "particles").Count);
             }
+        }
+
+        [Fact]
+        public void TheReelTurnEndsWhereTheReturnStartsAndTheReelStartEndsFlat()
+        {
+            var frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(20));
+            Matrix flat = Matrix.CreateScale(new Vector3(1.0f, -1.0f, 1.0f)) * Matrix.CreateScale(0.5178F);
+
+            var turn = new FeatureReelRotationAnimation();
+            turn.Start();
+            while (turn.Enabled)
+                turn.Update(frame);
+            Assert.Equal(flat * Matrix.CreateTranslation(0, -20, -190), turn.Matrix);
+
+            var start = new FeatureReelStartAnimation();
+            start.Start(-1);
+            for (int i = 0; i < 100; i++)
+                start.Update(frame);
+            Assert.Equal(flat, start.Matrix);
         }
     }
 }

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using VALLALIN.Core.Interfaces;
 using VALLALIN.Core.Widgets;
+using VALLALIN.Objects;
 using Xunit;
 
 namespace VALLALIN.Tests
@@ -175,6 +176,26 @@ namespace VALLALIN.Tests
             Assert.Equal(1, child.InputFrames);
             Assert.Equal(0, hiddenChild.InputFrames);
             Assert.Equal(0, other.InputFrames);
+        }
+
+        [Fact]
+        public void LinkButtonSlidesInFromTheLeftAndOutFromWhereItStands()
+        {
+            var manager = host.NewManager();
+            var button = new Probe2(manager, null);
+            var slide = new FacebookAnimation(button);
+
+            slide.Start(TimeSpan.FromMilliseconds(200), 1);
+            Assert.Equal(-134, button.TopLeft.X);
+            slide.Update(GameHost.Frame(200));
+            Assert.Equal(10, button.TopLeft.X);
+
+            slide.Start(TimeSpan.FromMilliseconds(200), -1);
+            Assert.Equal(10, button.TopLeft.X);
+            slide.Update(GameHost.Frame(100));
+            Assert.Equal(-62, button.TopLeft.X);
+            slide.Update(GameHost.Frame(100));
+            Assert.Equal(-134, button.TopLeft.X);
         }
 
         [Fact]
