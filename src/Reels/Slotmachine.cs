@@ -631,8 +631,6 @@ namespace VALLALIN.Reels
                         line.Draw(spriteBatch);
 
                     slotAnimations.Draw(spriteBatch, false);
-                    slotAnimations.DrawOverlay(spriteBatch);
-                    slotAnimations.Draw(spriteBatch, false);
 
                     foreach (SlotLine line in slotLines)
                         line.DrawScatter(spriteBatch);
@@ -646,6 +644,10 @@ namespace VALLALIN.Reels
 
                 foreach (SlotLine line in slotLines)
                     line.DrawOverlay(spriteBatch);
+
+                // The cells flagged as overlay are drawn atop the reels, outside the reel windows'
+                // clip.
+                slotAnimationsOverlay.Draw(spriteBatch);
 
                 towerSymbolAnimation.Draw(spriteBatch, true);
 
@@ -910,9 +912,10 @@ namespace VALLALIN.Reels
             if (payLines.WinType != -1)
                 textAnimation.BeginLoading();
 
-            // Set last, so Update only sees "done" after every load call has returned.
-            animationLoading = false;
+            // Set last, so Update only sees "done" after every load call has returned; done is set
+            // before loading is cleared, so Update never reads both false and loads again.
             animationLoadingDone = true;
+            animationLoading = false;
         }
 
         public void StartSlotAnimationByMap()

@@ -312,6 +312,9 @@ namespace VALLALIN.Reels
 			// The ghost is fainter during the bounce stop (0.2) than at full spin (0.4).
 			float timeModifier = end ? 0.2f : 0.4f;
 
+			// A lead past the strip top wraps to the bottom window, as the spin itself does.
+			if (spinPosition + blurSpeed < 0) blurSpeed += (slotCount - 3) * SlotLine.SlotHeight;
+
 			float numRows = (float)(slotCount * SlotLine.SlotHeight - (spinPosition + blurSpeed)) / SlotLine.SlotHeight;
 
 			int slotIndex = this.slotCount - (int)Math.Ceiling((float)numRows);

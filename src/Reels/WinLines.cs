@@ -49,9 +49,9 @@ namespace VALLALIN.Reels
 		public bool Feature { get; set; }
 
 		/// <summary>
-		/// Show stores one entry per item in this array, so there can be at most 11 pay lines.
+		/// Show stores one entry per item in this array, one per pay line.
 		/// </summary>
-		bool[] saveValues = new bool[11];
+		bool[] saveValues;
 		public static bool IsLoading { get { return isLoading; } }
 
 		public WinLines(IWidgetManager manager, IWidget parent, PayLines payLines)
@@ -63,6 +63,7 @@ namespace VALLALIN.Reels
 			winSound = new WinSound(manager);
 
 			this.payLines = payLines;
+			saveValues = new bool[payLines.Count];
 
 			// The parent must be a Slotmachine; any other parent makes this cast throw.
 			slotmachine = (Slotmachine)parent;
@@ -276,7 +277,8 @@ namespace VALLALIN.Reels
 				}
 			}
 			// While hidden, active is false, so the timers are not processed and the cycle pauses.
-			active = value;
+			// Showing again resumes only a running cycle: drawList is empty outside one.
+			active = value && drawList.Count > 0;
 		}
 
 		protected void UpdateAnimation(int index)

@@ -3,6 +3,7 @@ using VALLALIN.Core.UI;
 using VALLALIN.GameScreens;
 using VALLALIN.Logic;
 using VALLALIN.Objects;
+using VALLALIN.Reels;
 using VALLALIN.UI.Menu;
 using Xunit;
 
@@ -10,7 +11,7 @@ namespace VALLALIN.Tests
 {
     public class PaytableTests
     {
-        const float BarY = 446, PaytableX = 114, MoreInfoX = 681, BetIncX = 530;
+        const float BarY = 446, PaytableX = 114, MoreInfoX = 681, BetIncX = 530, StartX = 757;
 
         static GameRun Play()
         {
@@ -45,6 +46,23 @@ namespace VALLALIN.Tests
                 Assert.True(run.Until(() => run.State == GameState.PayTable));
                 Assert.Equal(PARS.Pay(SlotSymbol.Cap, 5, 60), Pay(run, SlotSymbol.Cap, 5).Value);
                 Assert.Equal(PARS.Pay(SlotSymbol.Nine, 3, 60), Pay(run, SlotSymbol.Nine, 3).Value);
+            }
+        }
+
+        [Fact]
+        public void WinLinesHiddenAndShownAgainWithNoWinStillAnimateTheNextWin()
+        {
+            using (var run = Play())
+            {
+                var winLines = GameRun.Field<WinLines>(run.Reels, "winLines");
+                winLines.Show(false);
+                winLines.Show(true);
+                run.Frames(90);
+
+                GameRun.NextSpin((m, lines) => GameRun.Plain(m) && lines.WinCount > 0 && lines.WinCount <= 2 && lines.WinType == -1, run.Player.Logic.Einsatz);
+                run.Tap(StartX, BarY);
+                Assert.True(run.Until(() => run.State == GameState.Choose));
+                Assert.Contains(GameRun.Field<List<WinLine>>(winLines, "items"), line => line.Visible);
             }
         }
 

@@ -1,4 +1,6 @@
 using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using VALLALIN.Core.Logic;
 using VALLALIN.GameScreens;
 using VALLALIN.Objects;
@@ -61,6 +63,20 @@ namespace VALLALIN.Tests
                 Assert.True(run.Until(() => run.State == GameState.Normal));
                 Assert.Equal(0, player.Logic.PunkteGewinn);
                 Assert.Equal(credits - bet + win, player.Logic.PunkteKonto);
+            }
+        }
+
+        [Fact]
+        public void AReelDrawsItsBlurWithTheWindowNearTheStripTop()
+        {
+            using (var run = new GameRun())
+            {
+                var reel = new VirtualReel(13, run.Reels, run.Reels.SlotLines[0].scatterAnimation);
+                reel.SpinPosition = 40;
+                var batch = new SpriteBatch(run.Game.GraphicsDevice);
+                batch.Begin();
+                reel.Draw(batch, new Rectangle(18, 144, 148, 384), true, Color.White, 64, false);
+                batch.End();
             }
         }
 
