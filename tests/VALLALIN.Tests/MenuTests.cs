@@ -3,6 +3,7 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using VALLALIN.Core.Logic;
 using VALLALIN.Core.Serialization;
+using VALLALIN.UI.Menu;
 using VALLALIN.UI.Menu.Pages;
 using Xunit;
 
@@ -51,6 +52,31 @@ namespace VALLALIN.Tests
                 Assert.False(data.AsBoolean("sound"));
                 Assert.False(data.AsBoolean("music"));
                 Assert.False(data.AsBoolean("senddata"));
+            }
+        }
+
+        [Fact]
+        public void ButtonsOfAScaledPageTakeTapsOnlyWhereTheyAreDrawn()
+        {
+            using (var run = new GameRun())
+            {
+                var page = run.Menu.Navigator.ActivePage;
+                var play = GameRun.Field<MenuGameButton>(page, "btnPlay");
+                page.Scale = 0.5f;
+                run.Tap(play.Position.X + play.Width * 0.75f, play.Position.Y + play.Height * 0.75f);
+                Assert.False(run.Until(() => !run.Menu.Visible, 60));
+                page.Scale = 1;
+
+                Navigate(run, ArrowLeftX);
+                page = run.Menu.Navigator.ActivePage;
+                var sound = GameRun.Field<MenuCheckButton>(page, "btnSound");
+                page.Scale = 0.5f;
+                run.Tap(sound.Position.X + sound.Width * 0.75f, sound.Position.Y + sound.Height * 0.75f);
+                Assert.True(run.Manager.SoundManager.SoundOn);
+                run.Tap(sound.Position.X + sound.Width * 0.25f, sound.Position.Y + sound.Height * 0.25f);
+                Assert.False(run.Manager.SoundManager.SoundOn);
+                run.Tap(sound.Position.X + sound.Width * 0.25f, sound.Position.Y + sound.Height * 0.25f);
+                Assert.True(run.Manager.SoundManager.SoundOn);
             }
         }
 

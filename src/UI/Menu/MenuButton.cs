@@ -191,10 +191,9 @@ namespace VALLALIN.UI.Menu
                             {
                                 OnClick(this, EventArgs.Empty);
                             }
+                            // The button takes taps again only once the fade has ended.
+                            animation = false;
                         }
-                        // This runs on the first state-3 update with the fade still going, so the
-                        // button takes taps again before OnClick fires.
-                        animation = false;
                     }
                     break;
             }

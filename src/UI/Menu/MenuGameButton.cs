@@ -45,7 +45,7 @@ namespace VALLALIN.UI.Menu
 
         public Rectangle Bounds
         {
-            get  { return new Rectangle((int)Position.X, (int)Position.Y, Width, Height); }
+            get  { return new Rectangle((int)Position.X, (int)Position.Y, (int)(Width * Scale), (int)(Height * Scale)); }
         }
 
         public event EventHandler OnClick;

@@ -508,13 +508,13 @@ namespace VALLALIN.UI.Menu.Pages
         /// </summary>
         protected void PlayerAccount_OnQueryHighscore(object sender, QueryHighScoreEventArgs e)
         {
-            loadingDone = true;
-
             error = e.Error;
             // An error keeps needupdate set, so the next time the page opens it queries again.
             needupdate = error;
             empty = !error && PlayerAccount.Instance.CurrentHighscore.Count == 0;
 
+            // Set last, so DoUpdate never takes the result over before the flags above.
+            loadingDone = true;
         }
 
         protected void LoadHighscore()
