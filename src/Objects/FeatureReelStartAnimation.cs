@@ -88,6 +88,11 @@ namespace VALLALIN.Objects
                     return aniRot.Matrix;
                 }
 
+                if (Direction == 1)
+                {
+                    return aniTrans.Matrix;
+                }
+
                 return aniTrans.Matrix;
             }
         }

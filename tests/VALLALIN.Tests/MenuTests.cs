@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using VALLALIN.Core.Logic;
 using VALLALIN.Core.Serialization;
+using VALLALIN.UI.Menu;
 using VALLALIN.UI.Menu.Pages;
 using Xunit;
 
@@ -90,6 +91,31 @@ namespace VALLALIN.Tests
                 run.Frames(1);
                 sound.PauseMusicLoop();
                 sound.ResumeMusicLoop();
+            }
+        }
+
+        [Fact]
+        public void ButtonsOfAScaledPageTakeTapsOnlyWhereTheyAreDrawn()
+        {
+            using (var run = new GameRun(account => GameSettings.SoundOn = true))
+            {
+                var page = run.Menu.Navigator.ActivePage;
+                var play = GameRun.Field<MenuGameButton>(page, "btnPlay");
+                page.Scale = 0.5f;
+                run.Tap(play.Position.X + play.Width * 0.75f, play.Position.Y + play.Height * 0.75f);
+                Assert.False(run.Until(() => !run.Menu.Visible, 60));
+                page.Scale = 1;
+
+                Navigate(run, ArrowLeftX);
+                page = run.Menu.Navigator.ActivePage;
+                var sound = GameRun.Field<MenuCheckButton>(page, "btnSound");
+                page.Scale = 0.5f;
+                run.Tap(sound.Position.X + sound.Width * 0.75f, sound.Position.Y + sound.Height * 0.75f);
+                Assert.True(run.Manager.SoundManager.SoundOn);
+                run.Tap(sound.Position.X + sound.Width * 0.25f, sound.Position.Y + sound.Height * 0.25f);
+                Assert.False(run.Manager.SoundManager.SoundOn);
+                run.Tap(sound.Position.X + sound.Width * 0.25f, sound.Position.Y + sound.Height * 0.25f);
+                Assert.True(run.Manager.SoundManager.SoundOn);
             }
         }
 
