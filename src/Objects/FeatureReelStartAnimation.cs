@@ -88,11 +88,6 @@ namespace VALLALIN.Objects
                     return aniRot.Matrix;
                 }
 
-                if (Direction == 1)
-                {
-                    return aniTrans.Matrix;
-                }
-
                 return aniTrans.Matrix;
             }
         }
